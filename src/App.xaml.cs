@@ -1,6 +1,4 @@
 using ZenreDor.Converters;
-using ZenreDor.PickersPopupPage;
-using ZenreDor.StatusPopupPage;
 
 namespace ZenreDor
 {

@@ -3,7 +3,7 @@ using MvvmHelpers;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using ZenreDor.Models;
-using ZenreDor.Pages;
+using ZenreDor.Views;
 using ZenreDor.Services;
 using ZenreDor.Utils;
 using Microsoft.Maui.Controls;

@@ -1,7 +1,7 @@
 using CommunityToolkit.Mvvm.Input;
 using MvvmHelpers;
 using ZenreDor.Models;
-using ZenreDor.Pages;
+using ZenreDor.Views;
 using ZenreDor.Services;
 using ZenreDor.Utils;
 using CommunityToolkit.Mvvm.Messaging;

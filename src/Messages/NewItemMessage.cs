@@ -1,0 +1,11 @@
+using CommunityToolkit.Mvvm.Messaging.Messages;
+
+namespace ZenreDor.Messages
+{
+    public class NewItemMessage : ValueChangedMessage<string>
+    {
+        public NewItemMessage(string value) : base(value)
+        {
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace ZenreDor.Models
+{
+    public static class InformacionDispositivo
+    {
+        public static string VersionSistemaOperativo => DeviceInfo.Current.VersionString;
+    }
+}

@@ -1,0 +1,7 @@
+namespace ZenreDor.Models
+{
+    public class TareaRespaldo
+    {
+        public string Dato { get; set; }
+    }
+}

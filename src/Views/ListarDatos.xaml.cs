@@ -1,0 +1,6 @@
+namespace ZenreDor.Views;
+
+// PLACEHOLDER: being written (issue 6).
+public partial class ListarDatos : ContentPage
+{
+}
