@@ -543,11 +543,9 @@ public static class ApiService
         cadena = cadena.Replace("%", "%25");
         cadena = cadena.Replace("<", "%3C").Replace(">", "%3E").Replace("#", "%23");
         cadena = cadena.Replace("+", "%2B").Replace("{", "%7B").Replace("}", "%7D");
-        // Replaces two single quotes in a row, not a backslash, with "%5C".
-        cadena = cadena.Replace("|", "%7C").Replace("''", "%5C").Replace("^", "%5E");
+        cadena = cadena.Replace("|", "%7C").Replace("\\", "%5C").Replace("^", "%5E");
         cadena = cadena.Replace("~", "%7E").Replace("[", "%5B").Replace("]", "%5D");
-        // Replaces the left single quotation mark, not the ASCII backtick, with "%60".
-        cadena = cadena.Replace("‘", "%60").Replace("/", "%2F");
+        cadena = cadena.Replace("`", "%60").Replace("/", "%2F");
         cadena = cadena.Replace("?", "%3F").Replace(":", "%3A").Replace("@", "%40");
         cadena = cadena.Replace("&", "%26").Replace("$", "%24");
         return cadena;

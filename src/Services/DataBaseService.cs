@@ -228,6 +228,8 @@ public class DataBaseService : IDataBaseService
                 foreach (var td in taskDetail)
                     await db.DeleteAsync(td);
             }
+            foreach (var ts in await db.Table<TareaSerie>().Where(d => d.IdTarea == idTarea).ToListAsync())
+                await db.DeleteAsync(ts);
         }
 
         // With deleteConteoCab false, the count header stays, so the same count can be started
