@@ -1,6 +1,8 @@
+using ZenreDor.Services;
+using ZenreDor.ViewModels;
+
 namespace ZenreDor.Views;
 
-// PLACEHOLDER: being written (issue 7).
 public partial class ArticleQueryPage
 {
     private Entry ItemCodeEntry;
@@ -9,5 +11,17 @@ public partial class ArticleQueryPage
     public ArticleQueryPage()
     {
         InitializeComponent();
+        BindingContext = ServiceHelper.GetService<ArticleQueryViewModel>();
+    }
+
+    protected override void OnAppearing()
+    {
+        base.OnAppearing();
+
+        string companyName = Preferences.Get(nameof(Settings.CompanyName), string.Empty);
+        string warehouseName = Preferences.Get(nameof(Settings.WarehouseName), string.Empty);
+
+        CompanyInfoLabel.Text = companyName + " - " + warehouseName;
+        ItemCodeEntry.Focus();
     }
 }

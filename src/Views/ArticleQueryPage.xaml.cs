@@ -199,7 +199,7 @@ public partial class ArticleQueryPage : ContentPage
 
 		var loadingView = new LoadingView();
 		Grid.SetRow(loadingView, 3);
-		loadingView.SetBinding(VisualElement.IsVisibleProperty, "IsNotBusy");
+		loadingView.SetBinding(VisualElement.IsVisibleProperty, "IsBusy");
 		loadingView.Margin = new Thickness(0d, 20d);
 		loadingView.HorizontalOptions = LayoutOptions.Center;
 		loadingView.VerticalOptions = LayoutOptions.Center;
