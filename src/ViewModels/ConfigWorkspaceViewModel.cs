@@ -22,16 +22,12 @@ namespace ZenreDor.ViewModels
         public string Url
         {
             get => url;
-            // Sync is enabled as soon as there is a URL, typed or chosen.
-            set => SetProperty(ref url, value, onChanged: () => HabSinc = !string.IsNullOrEmpty(url));
+            set => SetProperty(ref url, value, onChanged: () => OnPropertyChanged(nameof(HabSinc)));
         }
 
-        bool habSinc;
-        public bool HabSinc
-        {
-            get => habSinc;
-            set => SetProperty(ref habSinc, value);
-        }
+        // Sync is enabled as soon as there is a URL, typed or chosen. Read-only: the page's TwoWay binding
+        // on the button's IsEnabled would otherwise write back the false it takes while a sync runs.
+        public bool HabSinc => !string.IsNullOrEmpty(Url);
 
         string androidID;
         public string AndroidID
@@ -215,7 +211,7 @@ namespace ZenreDor.ViewModels
             Preferences.Set("IdWarehouse", SelectedEquipment.IdDeposito);
             Preferences.Set("WarehouseName", warehouse.Descripcion);
             Preferences.Set("IdStore", warehouse.IdTienda);
-            Preferences.Set("UbicWms", companyWarehouse.UbicWms);
+            Preferences.Set("UbicWms", companyWarehouse?.UbicWms ?? -1);
             Preferences.Set("NroClienteNad", nroCliente);
 
             // "CT" is the app's distribution code, the same one ApiService sends as TipoAplicacion.
