@@ -55,6 +55,28 @@ public class BackOffice : IDisposable
         EsperarQueConteste();
     }
 
+    string conSesion;
+
+    // Una carpeta de dispositivo detrás del ingreso: la configuración se sincroniza y se ingresa con la empresa 1 y el
+    // equipo 1 (la licencia se rechaza y la aplicación se cierra con la sesión guardada) una sola vez, y cada prueba
+    // arranca sobre una copia.
+    public string CarpetaConSesion()
+    {
+        if (conSesion == null)
+        {
+            conSesion = Sistema.CarpetaNueva();
+            using var d = AndroidHost.Dispositivo.Iniciar(conSesion);
+            foreach (var linea in File.ReadAllLines(Path.Combine(Sistema.Dato("Sesiones"), "configurar.txt")))
+                if (!d.Cerrada)
+                    d.Comando(linea.Replace("http://127.0.0.1:5180/", Url));
+            Assert.True(d.Cerrada);
+        }
+        var copia = Sistema.CarpetaNueva();
+        foreach (var archivo in Directory.GetFiles(conSesion))
+            File.Copy(archivo, Path.Combine(copia, Path.GetFileName(archivo)));
+        return copia;
+    }
+
     // Lo que el back-office recibió de las tareas (una línea JSON por envío).
     public string Recibido() => File.Exists(Path.Combine(Carpeta, "recibidos.jsonl")) ? File.ReadAllText(Path.Combine(Carpeta, "recibidos.jsonl")) : "";
 
