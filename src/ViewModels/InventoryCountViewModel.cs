@@ -48,14 +48,15 @@ namespace ZenreDor.ViewModels
             InventoryCountList = new ObservableRangeCollection<ConteoCab>();
 
             // Both messages act on SelectedInventoryCount, which must be set before they arrive or
-            // the property access throws.
+            // the property access throws. The task list sends "ListarDatos" too: only the view model
+            // of the page on screen answers it.
             WeakReferenceMessenger.Default.Register<NavigationMessage>(this, async (r, m) =>
             {
                 if (m != null && m.Value == "InventoryCountItemTemplate")
                 {
                     await SelectionInventoryCountCommand.ExecuteAsync("");
                 }
-                else if (m != null && m.Value == "ListarDatos")
+                else if (m != null && m.Value == "ListarDatos" && Shell.Current.CurrentPage?.BindingContext == this)
                 {
                     // The "ListarDatos" page reads TaskId to know which task's serials and reads
                     // to show.

@@ -63,10 +63,11 @@ namespace ZenreDor.ViewModels
                     {
                         await SelectionTaskCommand.ExecuteAsync("");
                     }
-                    else if (m.Value == "ListarDatos")
+                    else if (m.Value == "ListarDatos" && Shell.Current.CurrentPage?.BindingContext == this)
                     {
                         // Requires a selected task, whose id is handed to the next page through
-                        // preferences.
+                        // preferences. The count list sends "ListarDatos" too: only the view model
+                        // of the page on screen answers it.
                         Preferences.Set("TaskId", SelectedTask.IdTarea);
                         await Shell.Current.GoToAsync("ListarDatos");
                     }

@@ -1,0 +1,52 @@
+// Issue 9: importar datos (ImportDataPage, ImportDataViewModel): artículos y barras reemplazan las listas locales.
+using System.Reflection;
+using AndroidHost;
+using Microsoft.Maui.Networking;
+using ZenreDor.Services;
+
+namespace ZenreDor.Tests;
+
+[Collection(Sistema.Nombre)]
+public class ImportacionTests
+{
+    readonly BackOffice backOffice;
+
+    public ImportacionTests(BackOffice backOffice)
+    {
+        this.backOffice = backOffice;
+    }
+
+    // Un terminal sin WiFi ni Ethernet: ApiService no pide nada y devuelve null.
+    class SinRed : IConnectivity
+    {
+        public IEnumerable<ConnectionProfile> ConnectionProfiles => Array.Empty<ConnectionProfile>();
+        public NetworkAccess NetworkAccess => NetworkAccess.None;
+        public event EventHandler<ConnectivityChangedEventArgs> ConnectivityChanged { add { } remove { } }
+    }
+
+    static void Conectividad(IConnectivity c) =>
+        typeof(Connectivity).GetMethod("SetCurrent", BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public).Invoke(null, new object[] { c });
+
+    [Fact]
+    public async Task ImportarDosVecesReemplazaArticulosYBarrasYUnaPaginaNulaCortaSinAviso()
+    {
+        using var d = Dispositivo.Iniciar(backOffice.CarpetaConSesion());
+        var db = (IDataBaseService)d.Services.GetService(typeof(IDataBaseService));
+        Assert.Contains("Articulos Descargados: 0\nCodigos de Barra Descargados: 0", d.Comando("go Importar Datos"));
+
+        // La segunda importación reemplaza: ni claves repetidas (alerta) ni barras dobles. 1001, 1006 y 1018 tienen
+        // dos barras: 33.
+        d.Comando("tap Importar Articulos");
+        d.Comando("tap Importar Articulos");
+        Assert.Contains("Articulos Descargados: 30\nCodigos de Barra Descargados: 33", d.Comando("show"));
+        Assert.Equal(33, await db.GetBarCodeCount());
+
+        // Sin red la primera página llega nula: la lista ya vaciada queda vacía y no hay alerta.
+        Conectividad(new SinRed());
+        d.Comando("tap Importar Articulos");
+        Conectividad(new Conectividad());
+        Assert.Contains("Articulos Descargados: 0\nCodigos de Barra Descargados: 0", d.Comando("show"));
+        Assert.Equal(0, await db.GetItemListCount());
+        Assert.DoesNotContain(d.Eventos, e => e.StartsWith("Alerta") || e.StartsWith("Error"));
+    }
+}
