@@ -7,10 +7,8 @@ namespace ZenreDor.Services;
 /// </summary>
 public interface IDataBaseService
 {
-    Task ClearDB();
     Task ClearConfigDB();
     Task ClearItemListDB();
-    Task ClearInventoryCountListDB();
     Task Insert<T>(T model);
     Task Insert<T>(List<T> models);
     Task InsertOnlyNews(List<ConteoCab> models);
@@ -19,19 +17,13 @@ public interface IDataBaseService
     Task Delete<T>(T model);
     Task DeleteInventoryCountAndRelatedTask(int idTarea, bool deleteConteoCab);
     Task BorrarConteo(int idConteo);
-    Task<Articulo> GetItem();
     Task<IEnumerable<Empresa>> GetCompanyList();
-    Task<IEnumerable<Deposito>> GetWarehouseList();
-    Task<IEnumerable<DepositoEmp>> GetCompanyWarehouseList();
     Task<IEnumerable<TareaTipo>> GetTaskTypeList();
     Task<DepositoEmp> GetCompanyWarehouseByCompanyAndWarehouseId(int idCompany, int idWarehouse);
     Task<IEnumerable<Equipo>> GetEquipmentList();
-    Task<IEnumerable<Articulo>> GetItemList();
     Task<int> GetItemListCount();
     Task<Articulo> GetItemById(string id, bool findInBarCodeTable);
-    Task<ArtBarra> GetBarCodeById(string id);
     Task<int> GetBarCodeCount();
-    Task<Empresa> GetCompanyById(int id);
     Task<Deposito> GetWarehouseById(int id);
     Task<Parametro> GetParameterById(int id);
     Task<IEnumerable<ConteoCab>> GetInventoryCountList();
