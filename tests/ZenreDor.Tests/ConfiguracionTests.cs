@@ -67,7 +67,7 @@ public class ConfiguracionTests
         d.Comando("pick Seleccione una Empresa 1");
 
         // El equipo es de otro depósito que el guardado (ninguno) y hay una tarea con lecturas: avisa y se queda.
-        var db = (IDataBaseService)d.Services.GetService(typeof(IDataBaseService));
+        var db = Sistema.Base(d);
         var lectura = new TareaLectura { IdTarea = 7, IdArticulo = "1001", Lectura = 1 };
         d.Ejecutar(async () => { await db.Insert(new Tarea { IdTarea = 7, IdTipo = 2, IdEmpresa = 1, IdDeposito = 2 }); await db.Insert(lectura); });
         d.Comando("tap Ingresar");

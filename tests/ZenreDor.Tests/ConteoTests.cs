@@ -24,9 +24,7 @@ public class ConteoTests
         d.Ejecutar(() => WeakReferenceMessenger.Default.Register<NewItemMessage>(mensajes, (r, m) => mensajes.Add(m.Value)));
         foreach (var linea in new[] { "go Importar Datos", "tap Importar Articulos", "go Conteo de Inventario", "tap Importar Conteos", "row " + fila, $"rowtap {fila} Entrar" })
             d.Comando(linea);
-        int tarea = -1;
-        d.Ejecutar(() => tarea = Preferences.Get("TaskId", -1));
-        return tarea;
+        return Sistema.TareaElegida(d);
     }
 
     // El listado carga tras una pausa de 500 ms (Task.Delay), que la espera del dispositivo no siempre ve.
@@ -38,15 +36,13 @@ public class ConteoTests
         return d.Comando("show");
     }
 
-    static IDataBaseService Base(Dispositivo d) => (IDataBaseService)d.Services.GetService(typeof(IDataBaseService));
-
     [Fact]
     public async Task CuentaPorBarraYPorCodigoConCantidadYRestaGuardandoLasLecturasDeLaTarea()
     {
         using var d = Dispositivo.Iniciar(backOffice.CarpetaConSesion());
         var mensajes = new List<string>();
         int tarea = EntrarAlConteo(d, 1, mensajes);
-        Assert.Equal((await Base(d).GetTaskByTaskId(tarea)).Descripcion, d.PaginaActual.Title);
+        Assert.Equal((await Sistema.Base(d).GetTaskByTaskId(tarea)).Descripcion, d.PaginaActual.Title);
         Assert.Equal(new[] { "Item" }, mensajes);
 
         // La barra de 1001 cuenta una unidad al instante; un código desconocido se avisa.
@@ -79,7 +75,7 @@ public class ConteoTests
         Assert.Equal(new[] { "Alerta: Articulo no encontrado", "Alerta: La cantidad debe ser un numero entero mayor que 0" },
             d.Eventos.Where(e => e.StartsWith("Alerta") || e.StartsWith("Error")));
         Assert.Equal(new[] { "Item", "ItemVac", "ItemVac", "Cantidad", "Cantidad", "ItemVac", "ItemVac" }, mensajes);
-        var lecturas = (await Base(d).GetReadTaskListByTaskId(tarea)).OrderBy(l => l.IdArticulo).Select(l => $"{l.IdArticulo}={l.Lectura}/{l.Lote}");
+        var lecturas = (await Sistema.Base(d).GetReadTaskListByTaskId(tarea)).OrderBy(l => l.IdArticulo).Select(l => $"{l.IdArticulo}={l.Lectura}/{l.Lote}");
         Assert.Equal(new[] { "1001=1/0", "1002=2/0" }, lecturas);
     }
 
@@ -116,14 +112,14 @@ public class ConteoTests
         Assert.Equal(new[] { "Alerta: El numero de serie SN1 ya fue leido para el articulo 1020", "Alerta: El numero de serie debe tener 5 caracteres" },
             d.Eventos.Where(e => e.StartsWith("Alerta") || e.StartsWith("Error")));
         Assert.Equal(new[] { "Item", "NroSerie", "NroSerie", "NroSerie", "NroSerie", "NroSerie", "NroSerie", "ItemVac" }, mensajes);
-        Assert.Equal(new[] { "1020 SN1 0", "1020 SN002 0" }, (await Base(d).GetSerialTaskListByTaskId(tarea)).Select(s => $"{s.IdArticulo} {s.Serie} {s.Lote}"));
+        Assert.Equal(new[] { "1020 SN1 0", "1020 SN002 0" }, (await Sistema.Base(d).GetSerialTaskListByTaskId(tarea)).Select(s => $"{s.IdArticulo} {s.Serie} {s.Lote}"));
     }
 
     [Fact]
     public async Task ElListadoMuestraLasLecturasArribaDeLasSeries()
     {
         using var d = Dispositivo.Iniciar(backOffice.CarpetaConSesion());
-        var db = Base(d);
+        var db = Sistema.Base(d);
         await db.Insert(new List<TareaSerie> { new() { IdTarea = 77, IdArticulo = "1020", Serie = "A1" }, new() { IdTarea = 77, IdArticulo = "1021", Serie = "B2" } });
         await db.Insert(new List<TareaLectura> { new() { IdTarea = 77, IdArticulo = "1001", Lectura = 4 }, new() { IdTarea = 77, IdArticulo = "1002", Lectura = 1 } });
         await db.Insert(new TareaSerie { IdTarea = 78, IdArticulo = "1022", Serie = "C3" });

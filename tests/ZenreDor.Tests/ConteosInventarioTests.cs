@@ -20,13 +20,12 @@ public class ConteosInventarioTests
     public async Task ImportaSoloLosNuevosEntraConTareaCTTSincronizaLecturasYSeriesConLoteCTLYBorraAlDeslizar()
     {
         using var d = Dispositivo.Iniciar(backOffice.CarpetaConSesion());
-        var db = (IDataBaseService)d.Services.GetService(typeof(IDataBaseService));
+        var db = Sistema.Base(d);
         foreach (var linea in new[] { "go Importar Datos", "tap Importar Articulos", "go Conteo de Inventario", "tap Importar Conteos", "row 3", "rowtap 3 Entrar" })
             d.Comando(linea);
 
         // El conteo 303 (con serie) no tenía tarea: toma un número CTT, crea la tarea de tipo 1 y abre el conteo.
-        int tarea = -1;
-        d.Ejecutar(() => tarea = Preferences.Get("TaskId", -1));
+        int tarea = Sistema.TareaElegida(d);
         var creada = await db.GetTaskByTaskId(tarea);
         Assert.IsType<NewItemPage>(d.PaginaActual);
         Assert.Equal(("Tarea " + tarea, 1, 303), (d.PaginaActual.Title, creada.IdTipo, creada.IdConteoVs));
@@ -45,7 +44,7 @@ public class ConteosInventarioTests
         d.Comando("row 3");
         d.Comando("rowtap 3 Buscar");
         Assert.IsType<ListarDatos>(d.PaginaActual);
-        d.Ejecutar(() => Assert.Equal(tarea, Preferences.Get("TaskId", -1)));
+        Assert.Equal(tarea, Sistema.TareaElegida(d));
         d.Comando("back");
 
         // Sincronizar manda la tarea, su lectura y su serie con un mismo lote CTL y borra todo lo local.

@@ -31,7 +31,7 @@ public class ImportacionTests
     public async Task ImportarDosVecesReemplazaArticulosYBarrasYUnaPaginaNulaCortaSinAviso()
     {
         using var d = Dispositivo.Iniciar(backOffice.CarpetaConSesion());
-        var db = (IDataBaseService)d.Services.GetService(typeof(IDataBaseService));
+        var db = Sistema.Base(d);
         Assert.Contains("Articulos Descargados: 0\nCodigos de Barra Descargados: 0", d.Comando("go Importar Datos"));
 
         // La segunda importación reemplaza: ni claves repetidas (alerta) ni barras dobles. 1001, 1006 y 1018 tienen

@@ -18,8 +18,6 @@ public class ReglasTests
         this.backOffice = backOffice;
     }
 
-    static IDataBaseService Base(Dispositivo d) => (IDataBaseService)d.Services.GetService(typeof(IDataBaseService));
-
     void ConBackOffice(Dispositivo d, string url = null) => d.Ejecutar(() =>
     {
         Preferences.Set("url", url ?? backOffice.Url);
@@ -30,7 +28,7 @@ public class ReglasTests
     public void LaBaseLocalSincronizaConteosSumaLecturasLeeParametrosBuscaPorBarraYRespalda()
     {
         using var d = Dispositivo.Iniciar(Sistema.CarpetaNueva());
-        var db = Base(d);
+        var db = Sistema.Base(d);
         ConBackOffice(d);
         d.Ejecutar(async () =>
         {
@@ -88,7 +86,7 @@ public class ReglasTests
     public void SincronizarSeCortaSinTareaSinDetalleSinNumeradorYSiFallaElEnvioConservaLoLocal()
     {
         using var d = Dispositivo.Iniciar(Sistema.CarpetaNueva());
-        var db = Base(d);
+        var db = Sistema.Base(d);
         ConBackOffice(d);
         bool? Sincronizar(int tarea, int conteo = 0)
         {

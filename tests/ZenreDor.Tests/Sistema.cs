@@ -5,6 +5,7 @@ using System.Diagnostics;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
+using ZenreDor.Services;
 
 namespace ZenreDor.Tests;
 
@@ -18,6 +19,16 @@ public class Sistema : ICollectionFixture<BackOffice>
 
     // Todas bajo una carpeta de esta corrida, que se borra al final.
     public static readonly string Raiz = Path.Combine(Path.GetTempPath(), "zenredor-pruebas-" + Environment.ProcessId);
+
+    public static IDataBaseService Base(AndroidHost.Dispositivo d) => (IDataBaseService)d.Services.GetService(typeof(IDataBaseService));
+
+    // La tarea que la pantalla deja en "TaskId" para NewItemPage y ListarDatos.
+    public static int TareaElegida(AndroidHost.Dispositivo d)
+    {
+        int tarea = -1;
+        d.Ejecutar(() => tarea = Preferences.Get("TaskId", -1));
+        return tarea;
+    }
 
     public static string CarpetaNueva()
     {

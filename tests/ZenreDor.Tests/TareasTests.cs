@@ -17,16 +17,6 @@ public class TareasTests
         this.backOffice = backOffice;
     }
 
-    static IDataBaseService Base(Dispositivo d) => (IDataBaseService)d.Services.GetService(typeof(IDataBaseService));
-
-    // La tarea que la pantalla deja en "TaskId" para NewItemPage y ListarDatos.
-    static int TareaElegida(Dispositivo d)
-    {
-        int tarea = -1;
-        d.Ejecutar(() => tarea = Preferences.Get("TaskId", -1));
-        return tarea;
-    }
-
     [Fact]
     public async Task UnaTareaPideTipoTomaNumeroCTTSeCuentaSeListaSeSincronizaYSeBorra()
     {
@@ -44,7 +34,7 @@ public class TareasTests
         Assert.Contains("2. Despacho [Entrar] | Control de Despacho | Lecturas: 0", pantalla);
 
         // Cada tarea tomó el número CTT siguiente: el próximo es el de la última más uno.
-        var tareas = (await Base(d).GetTaskList()).Select(t => t.IdTarea).ToList();
+        var tareas = (await Sistema.Base(d).GetTaskList()).Select(t => t.IdTarea).ToList();
         Assert.Equal(new[] { tareas[0], tareas[0] + 1, tareas[0] + 2 }, tareas.Append((await ApiService.GetNumerator(1, "CTT")).First().Id));
 
         d.Comando("swipe 2");
@@ -53,7 +43,7 @@ public class TareasTests
         d.Comando("swipe 2");
         d.Comando("si");
         Assert.Single(d.Pantalla().Filas);
-        Assert.Null(await Base(d).GetTaskByTaskId(tareas[1]));
+        Assert.Null(await Sistema.Base(d).GetTaskByTaskId(tareas[1]));
 
         d.Comando("row 1");
         Assert.Contains("== Recepcion ==", d.Comando("rowtap 1 Entrar"));
@@ -62,13 +52,13 @@ public class TareasTests
         Assert.Contains("Lecturas: 1 [Sincronizar] [Buscar]", d.Comando("back"));
         d.Comando("row 1");
         d.Comando("rowtap 1 Buscar");
-        Assert.Equal((typeof(ListarDatos), tareas[0]), (d.PaginaActual.GetType(), TareaElegida(d)));
+        Assert.Equal((typeof(ListarDatos), tareas[0]), (d.PaginaActual.GetType(), Sistema.TareaElegida(d)));
         d.Comando("back");
 
         d.Comando("rowtap 1 Sincronizar");
         Assert.Contains("Toast: Sincronizacion Exitosa", d.Eventos);
         Assert.Empty(d.Pantalla().Filas);
-        Assert.Null(await Base(d).GetTaskByTaskId(tareas[0]));
+        Assert.Null(await Sistema.Base(d).GetTaskByTaskId(tareas[0]));
         Assert.Matches($"\"GrabarTarea\",\"Datos\":{{\"IdTarea\":{tareas[0]},\"Descripcion\":\"Recepcion\",\"IdTipo\":2,", backOffice.Recibido());
         Assert.Matches($"\"GrabarTareaLec\",\"Datos\":\\[{{\"IdTarea\":{tareas[0]},\"IdArticulo\":\"1001\",\"Lectura\":1,\"Lote\":[1-9]", backOffice.Recibido());
         Assert.DoesNotContain(d.Eventos, e => e.StartsWith("Error"));
@@ -82,10 +72,10 @@ public class TareasTests
         using var d = Dispositivo.Iniciar(backOffice.CarpetaConSesion());
         foreach (var linea in new[] { "go Conteo de Inventario", "tap Importar Conteos", "row 1", "rowtap 1 Entrar" })
             d.Comando(linea);
-        int conteo = TareaElegida(d);
-        await Base(d).Insert(new TareaLectura { IdTarea = conteo, IdArticulo = "1001", Lectura = 1 });
-        await Base(d).Insert(new Tarea { IdTarea = 1, Descripcion = "Cruce", IdTipo = 2 });
-        await Base(d).Insert(new TareaLectura { IdTarea = 1, IdArticulo = "1005", Lectura = 1 });
+        int conteo = Sistema.TareaElegida(d);
+        await Sistema.Base(d).Insert(new TareaLectura { IdTarea = conteo, IdArticulo = "1001", Lectura = 1 });
+        await Sistema.Base(d).Insert(new Tarea { IdTarea = 1, Descripcion = "Cruce", IdTipo = 2 });
+        await Sistema.Base(d).Insert(new TareaLectura { IdTarea = 1, IdArticulo = "1005", Lectura = 1 });
         d.Comando("back");
 
         foreach (var (pantalla, tarea, pagina) in new[] { ("Listado de Tareas", 1, typeof(TaskListPage)), ("Conteo de Inventario", conteo, typeof(InventoryCountPage)), ("Listado de Tareas", 1, typeof(TaskListPage)) })
@@ -93,7 +83,7 @@ public class TareasTests
             d.Comando("go " + pantalla);
             d.Comando("row 1");
             d.Comando("rowtap 1 Buscar");
-            Assert.Equal((typeof(ListarDatos), tarea), (d.PaginaActual.GetType(), TareaElegida(d)));
+            Assert.Equal((typeof(ListarDatos), tarea), (d.PaginaActual.GetType(), Sistema.TareaElegida(d)));
             d.Comando("back");
             Assert.IsType(pagina, d.PaginaActual);
         }
