@@ -1,5 +1,8 @@
 // Sustituto del dispositivo Android (stubs/AndroidHost): los servicios de la plataforma que MAUI no trae
-// fuera de Android (preferencias, carpeta de datos, red, datos del equipo, vibración, tamaños de letra).
+// fuera de Android (preferencias, carpeta de datos, red, datos del equipo, vibración, tamaños de letra), y los
+// permisos de Android: como un terminal cuyo usuario los concedió, CheckStatusAsync y RequestAsync de
+// Permissions.BasePlatformPermission contestan Granted, por un parche de Lib.Harmony (MAUI no da otra forma de
+// contestarlos); no se parchea ningún otro miembro de MAUI.
 using System.Globalization;
 using System.Reflection;
 using System.Text.Json;
@@ -8,6 +11,7 @@ using Microsoft.Maui.Controls.Internals;
 using Microsoft.Maui.Devices;
 using Microsoft.Maui.Networking;
 using Microsoft.Maui.Storage;
+using HarmonyLib;
 
 namespace AndroidHost;
 
@@ -27,12 +31,34 @@ public static class ServiciosPlataforma
         Fijar(typeof(Vibration), "SetDefault", new Vibracion());
         Fijar(typeof(AppInfo), "SetCurrent", new InfoAplicacion());
         DependencyService.RegisterSingleton<IFontNamedSizeService>(new TamanosLetra());
+        ConcederPermisos();
 
         // stubs/Android lee de aquí el id y el modelo del equipo (Utils/Sistema.cs).
         if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("ANDROID_ID")))
             Environment.SetEnvironmentVariable("ANDROID_ID", IdAndroid);
         if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("ANDROID_MODEL")))
             Environment.SetEnvironmentVariable("ANDROID_MODEL", Modelo);
+    }
+
+    static bool permisosConcedidos;
+
+    // Una sola vez por proceso: todo permiso pedido o consultado está concedido.
+    static void ConcederPermisos()
+    {
+        if (permisosConcedidos)
+            return;
+        var harmony = new Harmony("AndroidHost.Permisos");
+        var concedido = new HarmonyMethod(typeof(ServiciosPlataforma), nameof(Concedido));
+        var permiso = typeof(Permissions.BasePlatformPermission);
+        harmony.Patch(permiso.GetMethod(nameof(Permissions.BasePlatformPermission.CheckStatusAsync)), prefix: concedido);
+        harmony.Patch(permiso.GetMethod(nameof(Permissions.BasePlatformPermission.RequestAsync)), prefix: concedido);
+        permisosConcedidos = true;
+    }
+
+    static bool Concedido(ref Task<PermissionStatus> __result)
+    {
+        __result = Task.FromResult(PermissionStatus.Granted);
+        return false;
     }
 
     static void Fijar(Type tipo, string metodo, object valor)
