@@ -9,9 +9,10 @@ using ZenreDor.Utils;
 namespace ZenreDor.ViewModels
 {
     /// <summary>
-    /// Lectura de articulos y numeros de serie de la tarea guardada en Preferences "TaskId", desde
-    /// un conteo ("InventoryCountPage") o una tarea ("TaskListPage"). Los cambios de foco se piden a
-    /// la pagina con NewItemMessage: "Item", "ItemVac", "Cantidad" y "NroSerie".
+    /// View model for reading items and serial numbers into the task stored in Preferences
+    /// "TaskId", opened from an inventory count ("InventoryCountPage") or a task ("TaskListPage").
+    /// Focus changes are asked of the page with NewItemMessage: "Item", "ItemVac", "Cantidad" and
+    /// "NroSerie".
     /// </summary>
     public class NewItemViewModel : BaseViewModel
     {
@@ -152,7 +153,7 @@ namespace ZenreDor.ViewModels
             Title = (await dbService.GetTaskByTaskId(taskId))?.Descripcion;
             TotalInventory = await dbService.GetTotalInventoryCountByTaskId(taskId);
 
-            // Por defecto cada lectura cuenta una unidad; con series la cantidad no se habilita.
+            // By default each reading counts one unit; in serial mode the quantity cannot be enabled.
             ShowSerialNumberArea = serialMode;
             IsCountEnabled = false;
             SwitchEnabled = !serialMode;
@@ -168,7 +169,7 @@ namespace ZenreDor.ViewModels
         }
 
         /// <summary>
-        /// Enter en el articulo (el lector lo envia al final del codigo).
+        /// Runs on Enter in the item field (the scanner sends it after the code).
         /// </summary>
         async Task NewCountOrChangeFocus()
         {
@@ -192,7 +193,7 @@ namespace ZenreDor.ViewModels
         }
 
         /// <summary>
-        /// Enter en la cantidad.
+        /// Runs on Enter in the quantity field.
         /// </summary>
         async Task NewCount()
         {
@@ -212,7 +213,7 @@ namespace ZenreDor.ViewModels
         }
 
         /// <summary>
-        /// Enter en el numero de serie, para el articulo leido antes (LastItem).
+        /// Runs on Enter in the serial number field, for the item read before it (LastItem).
         /// </summary>
         async Task NewSerialNumberCount()
         {
@@ -265,7 +266,7 @@ namespace ZenreDor.ViewModels
         {
             IsBusy = true;
 
-            // El conteo da el IdConteoVs con que se rehace la tarea si falta en la base.
+            // The count gives the IdConteoVs used to rebuild the task if it is missing from the database.
             var conteo = await dbService.GetInventoryCountByTaskId(taskId);
             await SyncWorkflow.SyncInventoryCountAndTask(dbService, taskId, from == "InventoryCountPage", conteo?.IdConteoVs ?? 0);
 
@@ -273,8 +274,8 @@ namespace ZenreDor.ViewModels
         }
 
         /// <summary>
-        /// Busca ItemId como codigo de barras y luego como articulo; si no esta, avisa y vuelve al
-        /// articulo vacio.
+        /// Looks up ItemId as a barcode, then as an item code. If neither is found, shows an alert
+        /// and sends focus back to the emptied item field.
         /// </summary>
         async Task<Articulo> FindItem()
         {
@@ -290,7 +291,7 @@ namespace ZenreDor.ViewModels
         }
 
         /// <summary>
-        /// Suma la cantidad (negativa al restar) a la lectura del articulo en la tarea.
+        /// Adds the quantity (negative when subtracting) to the item's reading in the task.
         /// </summary>
         async Task SaveReading(Articulo item, int cantidad)
         {
@@ -320,7 +321,7 @@ namespace ZenreDor.ViewModels
         }
 
         /// <summary>
-        /// Mismo articulo: su lectura mas sus series en la tarea.
+        /// Same item count: its reading plus its serial numbers in the task.
         /// </summary>
         async Task ShowTotals(Articulo item)
         {

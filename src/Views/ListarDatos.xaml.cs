@@ -4,7 +4,7 @@ using ZenreDor.ViewModels;
 namespace ZenreDor.Views;
 
 /// <summary>
-/// Lista las lecturas y series de la tarea guardada en Preferences "TaskId".
+/// Lists the readings and serial numbers of the task stored in Preferences "TaskId".
 /// </summary>
 public partial class ListarDatos : ContentPage
 {

@@ -26,8 +26,7 @@ public class Dispositivo : IPlatformApplication, IDisposable
     public List<string> Eventos { get; } = new();
     public Action<string> AlEvento { get; set; }
 
-    // Respuestas para las próximas preguntas si/no. Sin ninguna, la pregunta queda pendiente hasta Responder.
-    public Queue<bool> Respuestas { get; } = new();
+    // La pregunta si/no que espera Responder.
     public string PreguntaPendiente { get; private set; }
 
     // Application.Quit() cerró la aplicación.
@@ -128,12 +127,6 @@ public class Dispositivo : IPlatformApplication, IDisposable
         {
             Registrar("Alerta: " + texto);
             return Task.FromResult(false);
-        }
-        if (Respuestas.Count > 0)
-        {
-            var si = Respuestas.Dequeue();
-            Registrar("Pregunta: " + texto + " -> " + (si ? "si" : "no"));
-            return Task.FromResult(si);
         }
         Registrar("Pregunta: " + texto + " (si/no)");
         PreguntaPendiente = texto;

@@ -21,7 +21,6 @@ public class Fila
 
 public class Pantalla
 {
-    public Page Pagina { get; }
     public List<string> Lineas { get; } = new();
     public List<Control> Controles { get; } = new();
     public List<Fila> Filas { get; } = new();
@@ -37,7 +36,6 @@ public class Pantalla
 
     public Pantalla(Page pagina)
     {
-        Pagina = pagina;
         destino = Lineas;
         if (pagina == null)
         {

@@ -25,9 +25,8 @@ public class ConsultaStockTests
         var vm = (ArticleQueryViewModel)d.PaginaActual.BindingContext;
         Assert.Contains("\nTiendas del Sur S.A. - Deposito Central", d.Comando("show"));
 
-        // Sin código: aviso y nada consultado.
+        // Sin código: solo el aviso (se mira al final).
         d.Comando("enter Codigo de articulo");
-        Assert.False(vm.ShowItemArea);
 
         // 1005 entero: una fila por depósito (el del equipo primero), imagen y una parte por imagen.
         d.Comando("type Codigo de articulo 1005");

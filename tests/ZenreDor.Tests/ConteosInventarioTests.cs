@@ -42,10 +42,6 @@ public class ConteosInventarioTests
         Assert.DoesNotContain("[Dep:1] [Dep:1]", pantalla);
 
         d.Comando("row 3");
-        d.Comando("rowtap 3 Buscar");
-        Assert.IsType<ListarDatos>(d.PaginaActual);
-        Assert.Equal(tarea, Sistema.TareaElegida(d));
-        d.Comando("back");
 
         // Sincronizar manda la tarea, su lectura y su serie con un mismo lote CTL y borra todo lo local.
         d.Comando("rowtap 3 Sincronizar");

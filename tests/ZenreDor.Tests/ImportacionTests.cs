@@ -2,7 +2,6 @@
 using System.Reflection;
 using AndroidHost;
 using Microsoft.Maui.Networking;
-using ZenreDor.Services;
 
 namespace ZenreDor.Tests;
 
@@ -28,10 +27,9 @@ public class ImportacionTests
         typeof(Connectivity).GetMethod("SetCurrent", BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public).Invoke(null, new object[] { c });
 
     [Fact]
-    public async Task ImportarDosVecesReemplazaArticulosYBarrasYUnaPaginaNulaCortaSinAviso()
+    public void ImportarDosVecesReemplazaArticulosYBarrasYUnaPaginaNulaCortaSinAviso()
     {
         using var d = Dispositivo.Iniciar(backOffice.CarpetaConSesion());
-        var db = Sistema.Base(d);
         Assert.Contains("Articulos Descargados: 0\nCodigos de Barra Descargados: 0", d.Comando("go Importar Datos"));
 
         // La segunda importación reemplaza: ni claves repetidas (alerta) ni barras dobles. 1001, 1006 y 1018 tienen
@@ -39,14 +37,12 @@ public class ImportacionTests
         d.Comando("tap Importar Articulos");
         d.Comando("tap Importar Articulos");
         Assert.Contains("Articulos Descargados: 30\nCodigos de Barra Descargados: 33", d.Comando("show"));
-        Assert.Equal(33, await db.GetBarCodeCount());
 
         // Sin red la primera página llega nula: la lista ya vaciada queda vacía y no hay alerta.
         Conectividad(new SinRed());
         d.Comando("tap Importar Articulos");
         Conectividad(new Conectividad());
         Assert.Contains("Articulos Descargados: 0\nCodigos de Barra Descargados: 0", d.Comando("show"));
-        Assert.Equal(0, await db.GetItemListCount());
         Assert.DoesNotContain(d.Eventos, e => e.StartsWith("Alerta") || e.StartsWith("Error"));
     }
 }

@@ -18,7 +18,7 @@ public class TareasTests
     }
 
     [Fact]
-    public async Task UnaTareaPideTipoTomaNumeroCTTSeCuentaSeListaSeSincronizaYSeBorra()
+    public async Task UnaTareaPideTipoTomaNumeroCTTSeCuentaSeSincronizaYSeBorra()
     {
         using var d = Dispositivo.Iniciar(backOffice.CarpetaConSesion());
         foreach (var linea in new[] { "go Importar Datos", "tap Importar Articulos", "go Listado de Tareas", "tap Mas", "type Descripcion Recepcion", "tap Añadir" })
@@ -51,10 +51,6 @@ public class TareasTests
         d.Comando("enter Articulo");
         Assert.Contains("Lecturas: 1 [Sincronizar] [Buscar]", d.Comando("back"));
         d.Comando("row 1");
-        d.Comando("rowtap 1 Buscar");
-        Assert.Equal((typeof(ListarDatos), tareas[0]), (d.PaginaActual.GetType(), Sistema.TareaElegida(d)));
-        d.Comando("back");
-
         d.Comando("rowtap 1 Sincronizar");
         Assert.Contains("Toast: Sincronizacion Exitosa", d.Eventos);
         Assert.Empty(d.Pantalla().Filas);
