@@ -61,7 +61,7 @@ public static class ServiciosPlataforma
         return false;
     }
 
-    static void Fijar(Type tipo, string metodo, object valor)
+    public static void Fijar(Type tipo, string metodo, object valor)
     {
         tipo.GetMethod(metodo, BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public).Invoke(null, new[] { valor });
     }

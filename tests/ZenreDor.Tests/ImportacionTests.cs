@@ -1,5 +1,4 @@
 // Issue 9: importar datos (ImportDataPage, ImportDataViewModel): artículos y barras reemplazan las listas locales.
-using System.Reflection;
 using AndroidHost;
 using Microsoft.Maui.Networking;
 
@@ -23,9 +22,6 @@ public class ImportacionTests
         public event EventHandler<ConnectivityChangedEventArgs> ConnectivityChanged { add { } remove { } }
     }
 
-    static void Conectividad(IConnectivity c) =>
-        typeof(Connectivity).GetMethod("SetCurrent", BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public).Invoke(null, new object[] { c });
-
     [Fact]
     public void ImportarDosVecesReemplazaArticulosYBarrasYUnaPaginaNulaCortaSinAviso()
     {
@@ -39,9 +35,9 @@ public class ImportacionTests
         Assert.Contains("Articulos Descargados: 30\nCodigos de Barra Descargados: 33", d.Comando("show"));
 
         // Sin red la primera página llega nula: la lista ya vaciada queda vacía y no hay alerta.
-        Conectividad(new SinRed());
+        ServiciosPlataforma.Fijar(typeof(Connectivity), "SetCurrent", new SinRed());
         d.Comando("tap Importar Articulos");
-        Conectividad(new Conectividad());
+        ServiciosPlataforma.Fijar(typeof(Connectivity), "SetCurrent", new Conectividad());
         Assert.Contains("Articulos Descargados: 0\nCodigos de Barra Descargados: 0", d.Comando("show"));
         Assert.DoesNotContain(d.Eventos, e => e.StartsWith("Alerta") || e.StartsWith("Error"));
     }
