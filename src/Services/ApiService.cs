@@ -130,9 +130,9 @@ public static class ApiService
         var current = Connectivity.Current.ConnectionProfiles;
         if (current.Contains(ConnectionProfile.Ethernet) || current.Contains(ConnectionProfile.WiFi))
         {
-            // The item code goes through CambiarString because it is free text placed in a query
-            // string; the location id is sent unescaped.
-            return JsonConvert.DeserializeObject<IEnumerable<ArticuloTorrinix>>(await client.GetStringAsync($"Api/Torrinix/ConsTorrinixArticulo?IdDep={idWarehouse}&IdArt={CambiarString(idItem)}&IdEmp={idCompany}&IdUbicNueva={idNewLocation}"));
+            // The item code and the location id go through CambiarString because they are free
+            // text placed in a query string.
+            return JsonConvert.DeserializeObject<IEnumerable<ArticuloTorrinix>>(await client.GetStringAsync($"Api/Torrinix/ConsTorrinixArticulo?IdDep={idWarehouse}&IdArt={CambiarString(idItem)}&IdEmp={idCompany}&IdUbicNueva={CambiarString(idNewLocation)}"));
         }
         else
         {
@@ -426,16 +426,14 @@ public static class ApiService
                 var idTda = Preferences.Get("IdStore", -1);
                 var idEqui = Preferences.Get("IdEquipment", -1);
 
-                // Art is put into the URL without CambiarString, unlike the item codes in the
-                // other calls.
-                HttpResponseMessage resp = await client.GetAsync($"Api/ImpreEtiqueta/GenerarImpresionEtiqueta?IdEmp={idEmp}&IdTienda={idTda}&IdEquipo={idEqui}&IdDis={IdDis}&Articulo={Art}&Cantidad={Cant}&Lenguaje={Leng}");
+                HttpResponseMessage resp = await client.GetAsync($"Api/ImpreEtiqueta/GenerarImpresionEtiqueta?IdEmp={idEmp}&IdTienda={idTda}&IdEquipo={idEqui}&IdDis={IdDis}&Articulo={CambiarString(Art)}&Cantidad={Cant}&Lenguaje={Leng}");
                 if (resp.IsSuccessStatusCode)
                 {
                     var code = await resp.Content.ReadAsStringAsync();
-                    // Strips the first and last characters, which are the quotes around the JSON
-                    // string body, for example "\"^XA^XZ\"" becomes "^XA^XZ". A body shorter than
-                    // 2 characters throws here and is caught below.
-                    code = code.Substring(1, code.Length - 2);
+                    // The body is a JSON string, so it is deserialized to strip the quotes and
+                    // unescape it, for example "\"^XA^XZ\"" becomes "^XA^XZ". A body that is not
+                    // a JSON string throws here and is caught below.
+                    code = JsonConvert.DeserializeObject<string>(code);
                     // The service sends line breaks as 'þ', so each one is turned back into '\n'
                     // before the code reaches the printer.
                     code = code.Replace("þ", "\n");

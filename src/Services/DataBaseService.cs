@@ -9,36 +9,46 @@ namespace ZenreDor.Services;
 public class DataBaseService : IDataBaseService
 {
     SQLiteAsyncConnection db;
+    readonly SemaphoreSlim initLock = new(1, 1);
     /// <summary>
     /// Opens the connection and creates the tables on the first call only. Every public method
     /// awaits this before touching db, so callers never have to open the database themselves.
+    /// Concurrent first calls wait until the first one has created the tables.
     /// </summary>
     private async Task Init()
     {
-        if (db != null)
+        await initLock.WaitAsync();
+        try
         {
-            return;
+            if (db != null)
+            {
+                return;
+            }
+
+            var databasePath = Path.Combine(FileSystem.AppDataDirectory, "ZenreDor.db");
+            // DateTime columns are stored as ticks, so values written and read through this connection
+            // keep full precision.
+            db = new SQLiteAsyncConnection(databasePath, storeDateTimeAsTicks: true);
+
+            // CreateTableAsync creates a missing table and adds columns for new model properties, so
+            // it is safe to run on each app start.
+            await db.CreateTableAsync<Parametro>().ConfigureAwait(false);
+            await db.CreateTableAsync<Articulo>().ConfigureAwait(false);
+            await db.CreateTableAsync<ConteoCab>().ConfigureAwait(false);
+            await db.CreateTableAsync<Deposito>().ConfigureAwait(false);
+            await db.CreateTableAsync<DepositoEmp>().ConfigureAwait(false);
+            await db.CreateTableAsync<Empresa>().ConfigureAwait(false);
+            await db.CreateTableAsync<Tarea>().ConfigureAwait(false);
+            await db.CreateTableAsync<TareaLectura>().ConfigureAwait(false);
+            await db.CreateTableAsync<TareaSerie>().ConfigureAwait(false);
+            await db.CreateTableAsync<Equipo>().ConfigureAwait(false);
+            await db.CreateTableAsync<ArtBarra>().ConfigureAwait(false);
+            await db.CreateTableAsync<TareaTipo>().ConfigureAwait(false);
         }
-
-        var databasePath = Path.Combine(FileSystem.AppDataDirectory, "ZenreDor.db");
-        // DateTime columns are stored as ticks, so values written and read through this connection
-        // keep full precision.
-        db = new SQLiteAsyncConnection(databasePath, storeDateTimeAsTicks: true);
-
-        // CreateTableAsync creates a missing table and adds columns for new model properties, so
-        // it is safe to run on each app start.
-        await db.CreateTableAsync<Parametro>().ConfigureAwait(false);
-        await db.CreateTableAsync<Articulo>().ConfigureAwait(false);
-        await db.CreateTableAsync<ConteoCab>().ConfigureAwait(false);
-        await db.CreateTableAsync<Deposito>().ConfigureAwait(false);
-        await db.CreateTableAsync<DepositoEmp>().ConfigureAwait(false);
-        await db.CreateTableAsync<Empresa>().ConfigureAwait(false);
-        await db.CreateTableAsync<Tarea>().ConfigureAwait(false);
-        await db.CreateTableAsync<TareaLectura>().ConfigureAwait(false);
-        await db.CreateTableAsync<TareaSerie>().ConfigureAwait(false);
-        await db.CreateTableAsync<Equipo>().ConfigureAwait(false);
-        await db.CreateTableAsync<ArtBarra>().ConfigureAwait(false);
-        await db.CreateTableAsync<TareaTipo>().ConfigureAwait(false);
+        finally
+        {
+            initLock.Release();
+        }
     }
 
     #region Clear Database

@@ -78,9 +78,9 @@ namespace ZenreDor.Services
                     {
                         if (nS.CanWrite)
                         {
-                            // ASCII encoding turns any non-ASCII character, such as accented
-                            // letters, into '?'.
-                            byte[] bytes = System.Text.Encoding.ASCII.GetBytes(strDatos);
+                            // Latin-1 keeps one byte per character, as ASCII did, and also sends
+                            // accented letters and 'ñ' instead of '?'.
+                            byte[] bytes = System.Text.Encoding.Latin1.GetBytes(strDatos);
                             await nS.WriteAsync(bytes, 0, bytes.Length);
                             await nS.FlushAsync(); // Asegura que la impresora procese los datos inmediatamente
                             // Waits 500 ms before the using block disposes the stream.

@@ -204,9 +204,7 @@ namespace ZenreDor.ViewModels
                     Key = r.Ori == 1 ? r.DesT : r.IdArt + " " + r.DesT,
                     Value = r.Stk.ToString()
                 }));
-                var group = new ArticleQueryItemGroupModel(g.Key, items);
-                group.AddRange(items);
-                return group;
+                return new ArticleQueryItemGroupModel(g.Key, items);
             }).ToList();
         }
 

@@ -35,25 +35,29 @@ public class ImportDataViewModel : BaseViewModel
         int idCompany = Preferences.Get("IdCompany", -1);
         try
         {
-            // The local item list is emptied first, so each import starts from nothing rather than
-            // adding onto an earlier one.
-            await dbService.ClearItemListDB();
-
-            ItemMessage = $"Articulos Descargados: 0";
-            BarCodeMessage = $"Codigos de Barra Descargados: 0";
-
             // "-1" asks for the first page and also ends the loop. A full page of 10000 passes its
             // last IdArticulo on as the cursor for the next request.
             string idItem = "-1";
             do
             {
                 var items = await ApiService.GetItemList(idCompany, idItem);
-                // A null page ends the import early with no alert, and whatever rows were already
-                // inserted stay in the database.
+                // A null page (no network) ends the import early with an alert, and whatever rows
+                // were already inserted stay in the database.
                 if (items == null)
                 {
                     IsBusy = false;
+                    await BaseToast.ShowAlert("Sin Conexion de Red, no se pudo Importar");
                     return;
+                }
+                if (idItem == "-1")
+                {
+                    // The local item list is emptied once the first page has arrived, so each
+                    // import starts from nothing rather than adding onto an earlier one, and a
+                    // failed first request keeps the earlier list.
+                    await dbService.ClearItemListDB();
+
+                    ItemMessage = $"Articulos Descargados: 0";
+                    BarCodeMessage = $"Codigos de Barra Descargados: 0";
                 }
                 await dbService.Insert(items.ToList());
                 if (items.Count() == 10000)
@@ -73,6 +77,7 @@ public class ImportDataViewModel : BaseViewModel
                 if (items == null)
                 {
                     IsBusy = false;
+                    await BaseToast.ShowAlert("Sin Conexion de Red, no se pudo Importar");
                     return;
                 }
 

@@ -187,9 +187,9 @@ namespace ZenreDor.ViewModels
         {
             if (!string.IsNullOrEmpty(IdArticulo))
             {
-                // int.Parse throws on empty or non-numeric text, and nothing here catches it. Zero
-                // passes this check, but ImprimirCPCLClick rejects it later.
-                if (int.Parse(Cantidad) > 9999 || int.Parse(Cantidad) < 0)
+                // Empty or non-numeric text is rejected like an out-of-range number. Zero passes
+                // this check, but ImprimirCPCLClick rejects it later.
+                if (!int.TryParse(Cantidad, out int cantidad) || cantidad > 9999 || cantidad < 0)
                 {
                     await BaseToast.ShowAlert("Cantidad No Valida");
 
@@ -350,11 +350,10 @@ namespace ZenreDor.ViewModels
                 Preferences.Set("DisenioEtiqueta", ListaDisSelectItem);
                 if (ListaBTSelectItem != null)
                 {
-                    // The checks run in order, so an empty quantity is caught before int.Parse
-                    // runs. Text that is not a number still throws, and nothing in this method
-                    // catches it.
+                    // An empty quantity or text that is not a number is rejected like zero, so
+                    // the int.Parse below only sees a valid quantity.
                     if (IdArticulo == null || IdArticulo == "" || Cantidad == null || Cantidad == ""
-                            || int.Parse(Cantidad) <= 0)
+                            || !int.TryParse(Cantidad, out int cantidad) || cantidad <= 0)
                     {
                         await BaseToast.ShowAlert("Debe Ingresar Articulo y Cantidad");
                     }

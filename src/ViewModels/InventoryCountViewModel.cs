@@ -47,16 +47,16 @@ namespace ZenreDor.ViewModels
 
             InventoryCountList = new ObservableRangeCollection<ConteoCab>();
 
-            // Both messages act on SelectedInventoryCount, which must be set before they arrive or
-            // the property access throws. The task list sends "ListarDatos" too: only the view model
-            // of the page on screen answers it.
+            // Both messages act on SelectedInventoryCount, so they are ignored while no count is
+            // selected, as after opening one. The task list sends "ListarDatos" too: only the view
+            // model of the page on screen answers it.
             WeakReferenceMessenger.Default.Register<NavigationMessage>(this, async (r, m) =>
             {
-                if (m != null && m.Value == "InventoryCountItemTemplate")
+                if (m != null && m.Value == "InventoryCountItemTemplate" && SelectedInventoryCount != null)
                 {
                     await SelectionInventoryCountCommand.ExecuteAsync("");
                 }
-                else if (m != null && m.Value == "ListarDatos" && Shell.Current.CurrentPage?.BindingContext == this)
+                else if (m != null && m.Value == "ListarDatos" && SelectedInventoryCount != null && Shell.Current.CurrentPage?.BindingContext == this)
                 {
                     // The "ListarDatos" page reads TaskId to know which task's serials and reads
                     // to show.
@@ -66,18 +66,26 @@ namespace ZenreDor.ViewModels
             });
 
             // After a count and its task are synced, the list is reloaded only when the sync
-            // reports success. The busy flag is cleared either way.
+            // reports success. The busy flag is cleared either way, and an error is shown.
             WeakReferenceMessenger.Default.Register<SyncInventoryCountMessage>(this, async (r, m) =>
             {
                 if (m.Value != null)
                 {
-                    base.IsBusy = true;
-                    var result = await SyncWorkflow.SyncInventoryCountAndTask(dbService, m.Value.IdTarea, true, m.Value.IdConteoVs);
-                    if (result)
+                    try
                     {
-                        await LoadInitialDataCommand.ExecuteAsync("");
+                        base.IsBusy = true;
+                        var result = await SyncWorkflow.SyncInventoryCountAndTask(dbService, m.Value.IdTarea, true, m.Value.IdConteoVs);
+                        if (result)
+                        {
+                            await LoadInitialDataCommand.ExecuteAsync("");
+                        }
+                        base.IsBusy = false;
                     }
-                    base.IsBusy = false;
+                    catch (Exception ex)
+                    {
+                        base.IsBusy = false;
+                        await BaseToast.ShowAlert("Error al Sincronizar la informacion - " + ex.Message);
+                    }
                 }
             });
         }

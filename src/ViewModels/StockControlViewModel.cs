@@ -117,8 +117,9 @@ namespace ZenreDor.ViewModels
             {
                 IsBusy = false;
 
-                // On an exception only the text is cleared, and IsValidLocation is not changed
-                // here.
+                // On an exception the text is cleared and the location is no longer valid, so a
+                // lookup that revalidated it stops.
+                IsValidLocation = false;
                 Location = string.Empty;
 
                 WeakReferenceMessenger.Default.Send(new StockControlMessage("Ubicacion no valida"));

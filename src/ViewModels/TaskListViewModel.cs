@@ -59,11 +59,13 @@ namespace ZenreDor.ViewModels
             {
                 if (m != null)
                 {
-                    if (m.Value == "NewTaskItemTemplate")
+                    // Both act on the selected task, so they are ignored while none is selected,
+                    // as after opening one.
+                    if (m.Value == "NewTaskItemTemplate" && SelectedTask != null)
                     {
                         await SelectionTaskCommand.ExecuteAsync("");
                     }
-                    else if (m.Value == "ListarDatos" && Shell.Current.CurrentPage?.BindingContext == this)
+                    else if (m.Value == "ListarDatos" && SelectedTask != null && Shell.Current.CurrentPage?.BindingContext == this)
                     {
                         // Requires a selected task, whose id is handed to the next page through
                         // preferences. The count list sends "ListarDatos" too: only the view model

@@ -14,8 +14,8 @@ public class ConsultaStockTests
         this.backOffice = backOffice;
     }
 
-    // Cada depósito con sus claves (el stock lo cambian otras pruebas: no se mira).
-    static List<string> Grupos(ArticleQueryViewModel vm) => vm.FilteredItems.Select(g => g.Name + ": " + string.Join(", ", g.List.Select(i => i.Key))).ToList();
+    // Cada depósito con las claves que enumera su grupo (el stock lo cambian otras pruebas: no se mira).
+    static List<string> Grupos(ArticleQueryViewModel vm) => vm.FilteredItems.Select(g => g.Name + ": " + string.Join(", ", g.Select(i => i.Key))).ToList();
 
     [Fact]
     public void ConsultaUnArticuloConPartesAgrupadoPorDepositoYFiltraPorParte()

@@ -1,7 +1,11 @@
 // Issue 9: conteos de inventario (InventoryCountPage, InventoryCountViewModel, InventoryCountItemTemplate).
+using System.Net;
+using System.Net.Sockets;
 using System.Text.RegularExpressions;
 using AndroidHost;
+using ZenreDor.Models;
 using ZenreDor.Services;
+using ZenreDor.ViewModels;
 using ZenreDor.Views;
 
 namespace ZenreDor.Tests;
@@ -34,6 +38,11 @@ public class ConteosInventarioTests
         foreach (var linea in new[] { "type Articulo 1001", "enter Articulo", "type Articulo 1020", "enter Articulo", "type Nro Serie SN-303", "enter Nro Serie", "back" })
             d.Comando(linea);
 
+        // Al entrar se quitó la selección: los botones de la fila no hacen nada hasta elegirla otra vez.
+        d.Comando("rowtap 3 Buscar");
+        d.Comando("rowtap 3 Entrar");
+        Assert.IsType<InventoryCountPage>(d.PaginaActual);
+
         // Importar otra vez solo agrega los nuevos: el 303 guarda su tarea (y sus lecturas) y el prefijo no se repite.
         d.Comando("tap Importar Conteos");
         var pantalla = d.Comando("show");
@@ -65,5 +74,22 @@ public class ConteosInventarioTests
         d.Comando("si");
         Assert.Single(d.Pantalla().Filas);
         Assert.DoesNotContain(d.Eventos, e => e.StartsWith("Alerta") || e.StartsWith("Error"));
+
+        // Un conteo con lecturas cuya tarea no está, con el back-office sin contestar: la sincronización falla al
+        // pedir el conteo; se avisa y la pantalla no queda ocupada.
+        await db.Insert(new ConteoCab { IdConteoVs = 309, IdTarea = 9901, Descripcion = "Sin tarea" });
+        await db.Insert(new TareaLectura { IdTarea = 9901, IdArticulo = "1001", Lectura = 1 });
+        var escucha = new TcpListener(IPAddress.Loopback, 0);
+        escucha.Start();
+        var cerrado = "http://127.0.0.1:" + ((IPEndPoint)escucha.LocalEndpoint).Port + "/";
+        escucha.Stop();
+        d.Ejecutar(() => { Preferences.Set("url", cerrado); ApiService.UpdateURL(); });
+        d.Comando("go Importar Datos");
+        d.Comando("go Conteo de Inventario");
+        d.Comando("row 2");
+        d.Comando("rowtap 2 Sincronizar");
+        Assert.StartsWith("Alerta: Error al Sincronizar la informacion - ", d.Eventos.Last());
+        Assert.False(((InventoryCountViewModel)d.PaginaActual.BindingContext).IsBusy);
+        Assert.DoesNotContain(d.Eventos, e => e.StartsWith("Error"));
     }
 }

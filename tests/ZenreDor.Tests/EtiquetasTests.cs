@@ -27,7 +27,7 @@ public class EtiquetasTests
         var recibido = Task.Run(async () =>
         {
             using var cliente = await escucha.AcceptTcpClientAsync();
-            return await new StreamReader(cliente.GetStream(), Encoding.ASCII).ReadToEndAsync();
+            return await new StreamReader(cliente.GetStream(), Encoding.Latin1).ReadToEndAsync();
         });
         Environment.SetEnvironmentVariable("IMPRESORAS_BT", "Otra|AA:BB:CC:DD:EE:FF|1;Zebra ZQ220|00:11:22:33:44:55|" + ((IPEndPoint)escucha.LocalEndpoint).Port);
         try
@@ -41,9 +41,14 @@ public class EtiquetasTests
             Assert.Contains("-> 1 - Etiqueta ZPL 50x30 con precio", pantalla);
             Assert.Contains("1) 1 - Otra  2) 2 - Zebra ZQ220 -> 1 - Otra", pantalla);
 
-            foreach (var comando in new[] { "pick ComboDis 2", "pick comboBT 2", "type Articulo 1002", "enter Articulo", "type Cantidad 3", "enter Cantidad", "tap Imprimir" })
+            // Una cantidad que no es número no imprime. El código con '+' llega entero y la 'ñ' llega a la impresora.
+            foreach (var comando in new[] { "pick ComboDis 2", "pick comboBT 2", "type Articulo 1031+1", "enter Articulo", "type Cantidad x", "tap Imprimir" })
                 d.Comando(comando);
-            Assert.StartsWith("! 0 200 200 210 3\nTEXT 4 0 30 20 Remera Basica Negra\nBARCODE 128 1 1 50 30 70 1002\n",
+            Assert.Equal("Alerta: Debe Ingresar Articulo y Cantidad", d.Eventos.Last());
+            d.Comando("type Cantidad 3");
+            d.Comando("enter Cantidad");
+            d.Comando("tap Imprimir");
+            Assert.StartsWith("! 0 200 200 210 3\nTEXT 4 0 30 20 Traje de Baño Niña\nBARCODE 128 1 1 50 30 70 1031+1\n",
                 await recibido.WaitAsync(TimeSpan.FromSeconds(10)));
 
             // El diseño usado se elige la próxima vez.
@@ -77,12 +82,16 @@ public class EtiquetasTests
         Assert.Equal("Alerta: No se encontro el Articulo 5555", d.Eventos.Last());
         Assert.Equal(("", ""), (vm.IdArticulo, vm.DescArtic));
 
-        // Una cantidad fuera de 0..9999 se rechaza y vuelve a 1.
+        // Una cantidad fuera de 0..9999, o que no es número, se rechaza y vuelve a 1.
         d.Comando("type Articulo 1002");
         d.Comando("enter Articulo");
-        d.Comando("type Cantidad 10000");
-        d.Comando("enter Cantidad");
-        Assert.Equal("Alerta: Cantidad No Valida", d.Eventos.Last());
-        Assert.Equal("1", vm.Cantidad);
+        foreach (var cantidad in new[] { "10000", "x" })
+        {
+            d.Comando("type Cantidad " + cantidad);
+            d.Comando("enter Cantidad");
+            Assert.Equal("Alerta: Cantidad No Valida", d.Eventos.Last());
+            Assert.Equal("1", vm.Cantidad);
+        }
+        Assert.DoesNotContain(d.Eventos, e => e.StartsWith("Error"));
     }
 }

@@ -23,22 +23,25 @@ public class ImportacionTests
     }
 
     [Fact]
-    public void ImportarDosVecesReemplazaArticulosYBarrasYUnaPaginaNulaCortaSinAviso()
+    public void ImportarDosVecesReemplazaArticulosYBarrasYSinRedAvisaYConservaLaLista()
     {
         using var d = Dispositivo.Iniciar(backOffice.CarpetaConSesion());
         Assert.Contains("Articulos Descargados: 0\nCodigos de Barra Descargados: 0", d.Comando("go Importar Datos"));
 
         // La segunda importación reemplaza: ni claves repetidas (alerta) ni barras dobles. 1001, 1006 y 1018 tienen
-        // dos barras: 33.
+        // dos barras y 1031+1 ninguna: 33.
         d.Comando("tap Importar Articulos");
         d.Comando("tap Importar Articulos");
-        Assert.Contains("Articulos Descargados: 30\nCodigos de Barra Descargados: 33", d.Comando("show"));
+        Assert.Contains("Articulos Descargados: 31\nCodigos de Barra Descargados: 33", d.Comando("show"));
+        Assert.DoesNotContain(d.Eventos, e => e.StartsWith("Alerta") || e.StartsWith("Error"));
 
-        // Sin red la primera página llega nula: la lista ya vaciada queda vacía y no hay alerta.
+        // Sin red la primera página llega nula: se avisa y la lista importada antes queda.
         ServiciosPlataforma.Fijar(typeof(Connectivity), "SetCurrent", new SinRed());
         d.Comando("tap Importar Articulos");
         ServiciosPlataforma.Fijar(typeof(Connectivity), "SetCurrent", new Conectividad());
-        Assert.Contains("Articulos Descargados: 0\nCodigos de Barra Descargados: 0", d.Comando("show"));
-        Assert.DoesNotContain(d.Eventos, e => e.StartsWith("Alerta") || e.StartsWith("Error"));
+        Assert.Equal("Alerta: Sin Conexion de Red, no se pudo Importar", d.Eventos.Last());
+        int articulos = 0;
+        d.Ejecutar(async () => articulos = await Sistema.Base(d).GetItemListCount());
+        Assert.Equal(31, articulos);
     }
 }

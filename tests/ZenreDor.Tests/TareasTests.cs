@@ -50,6 +50,10 @@ public class TareasTests
         d.Comando("type Articulo 1001");
         d.Comando("enter Articulo");
         Assert.Contains("Lecturas: 1 [Sincronizar] [Buscar]", d.Comando("back"));
+        // Al entrar se quitó la selección: los botones de la fila no hacen nada hasta elegirla otra vez.
+        d.Comando("rowtap 1 Buscar");
+        d.Comando("rowtap 1 Entrar");
+        Assert.IsType<TaskListPage>(d.PaginaActual);
         d.Comando("row 1");
         d.Comando("rowtap 1 Sincronizar");
         Assert.Contains("Toast: Sincronizacion Exitosa", d.Eventos);
