@@ -118,7 +118,7 @@ public static class ApiService
         var current = Connectivity.Current.ConnectionProfiles;
         if (current.Contains(ConnectionProfile.Ethernet) || current.Contains(ConnectionProfile.WiFi))
         {
-            return JsonConvert.DeserializeObject<IEnumerable<Ubicacion>>(await client.GetStringAsync($"Api/Ubicacion/ConsUbicacionId?IdDeposito={idWarehouse}&IdUbicacion={idLocation}"));
+            return JsonConvert.DeserializeObject<IEnumerable<Ubicacion>>(await client.GetStringAsync($"Api/Ubicacion/ConsUbicacionId?IdDeposito={idWarehouse}&IdUbicacion={CambiarString(idLocation)}"));
         }
         else
         {
