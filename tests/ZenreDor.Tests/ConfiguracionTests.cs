@@ -1,6 +1,4 @@
 // Issue 5: la pantalla de configuración sincroniza las listas del back-office e ingresa guardando la sesión.
-using System.Net;
-using System.Net.Sockets;
 using AndroidHost;
 using ZenreDor.Models;
 using ZenreDor.Services;
@@ -34,10 +32,7 @@ public class ConfiguracionTests
             Assert.Contains(equipos, pantalla);
 
             // Un puerto de loopback cerrado: se avisa y la configuración local queda.
-            var escucha = new TcpListener(IPAddress.Loopback, 0);
-            escucha.Start();
-            var cerrada = "http://127.0.0.1:" + ((IPEndPoint)escucha.LocalEndpoint).Port + "/";
-            escucha.Stop();
+            var cerrada = Sistema.UrlLibre();
             d.Ejecutar(() => ((ConfigWorkspaceViewModel)d.PaginaActual.BindingContext).Url = cerrada);
             d.Comando("tap Sincronizar");
             Assert.StartsWith("Alerta: Error al Sincronizar", d.Eventos.Last());

@@ -1,6 +1,4 @@
 // Issue 9: conteos de inventario (InventoryCountPage, InventoryCountViewModel, InventoryCountItemTemplate).
-using System.Net;
-using System.Net.Sockets;
 using System.Text.RegularExpressions;
 using AndroidHost;
 using ZenreDor.Models;
@@ -79,11 +77,7 @@ public class ConteosInventarioTests
         // pedir el conteo; se avisa y la pantalla no queda ocupada.
         await db.Insert(new ConteoCab { IdConteoVs = 309, IdTarea = 9901, Descripcion = "Sin tarea" });
         await db.Insert(new TareaLectura { IdTarea = 9901, IdArticulo = "1001", Lectura = 1 });
-        var escucha = new TcpListener(IPAddress.Loopback, 0);
-        escucha.Start();
-        var cerrado = "http://127.0.0.1:" + ((IPEndPoint)escucha.LocalEndpoint).Port + "/";
-        escucha.Stop();
-        d.Ejecutar(() => { Preferences.Set("url", cerrado); ApiService.UpdateURL(); });
+        Sistema.Url(d, Sistema.UrlLibre());
         d.Comando("go Importar Datos");
         d.Comando("go Conteo de Inventario");
         d.Comando("row 2");

@@ -1,6 +1,4 @@
 // Issue 9: las reglas en que se apoyan los trabajos: la base local (DataBaseService) y los cortes de SyncWorkflow.
-using System.Net;
-using System.Net.Sockets;
 using AndroidHost;
 using ZenreDor.Models;
 using ZenreDor.Services;
@@ -18,11 +16,7 @@ public class ReglasTests
         this.backOffice = backOffice;
     }
 
-    void ConBackOffice(Dispositivo d, string url = null) => d.Ejecutar(() =>
-    {
-        Preferences.Set("url", url ?? backOffice.Url);
-        ApiService.UpdateURL();
-    });
+    void ConBackOffice(Dispositivo d, string url = null) => Sistema.Url(d, url ?? backOffice.Url);
 
     [Fact]
     public void LaBaseLocalSincronizaConteosSumaLecturasLeeParametrosBuscaPorBarraYRespalda()
@@ -123,12 +117,8 @@ public class ReglasTests
         Assert.Equal("9203 1001:0", Locales(9203));
 
         // El back-office no contesta: avisa y la tarea y su lectura quedan.
-        var escucha = new TcpListener(IPAddress.Loopback, 0);
-        escucha.Start();
-        var cerrado = "http://127.0.0.1:" + ((IPEndPoint)escucha.LocalEndpoint).Port + "/";
-        escucha.Stop();
         d.Ejecutar(() => Preferences.Set("IdCompany", 1));
-        ConBackOffice(d, cerrado);
+        ConBackOffice(d, Sistema.UrlLibre());
         try
         {
             Assert.False(Sincronizar(9203));

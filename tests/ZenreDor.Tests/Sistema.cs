@@ -30,6 +30,23 @@ public class Sistema : ICollectionFixture<BackOffice>
         return tarea;
     }
 
+    // Una url de loopback en un puerto libre, donde nadie escucha.
+    public static string UrlLibre()
+    {
+        var escucha = new TcpListener(IPAddress.Loopback, 0);
+        escucha.Start();
+        var puerto = ((IPEndPoint)escucha.LocalEndpoint).Port;
+        escucha.Stop();
+        return "http://127.0.0.1:" + puerto + "/";
+    }
+
+    // La aplicación pasa a llamar a esa url: el cliente HTTP de ApiService se arma de nuevo.
+    public static void Url(AndroidHost.Dispositivo d, string url) => d.Ejecutar(() =>
+    {
+        Preferences.Set("url", url);
+        ApiService.UpdateURL();
+    });
+
     public static string CarpetaNueva()
     {
         var carpeta = Path.Combine(Raiz, Guid.NewGuid().ToString("N"));
@@ -50,11 +67,7 @@ public class BackOffice : IDisposable
     {
         var dll = Path.GetFullPath(Sistema.Dato("BackOfficeDll"));
         File.Copy(Path.Combine(Path.GetDirectoryName(dll), "datos.json"), Path.Combine(Carpeta, "datos.json"));
-        var escucha = new TcpListener(IPAddress.Loopback, 0);
-        escucha.Start();
-        var puerto = ((IPEndPoint)escucha.LocalEndpoint).Port;
-        escucha.Stop();
-        Url = "http://127.0.0.1:" + puerto + "/";
+        Url = Sistema.UrlLibre();
         var inicio = new ProcessStartInfo("dotnet") { WorkingDirectory = Carpeta, RedirectStandardOutput = true, RedirectStandardError = true };
         foreach (var argumento in new[] { dll, "--urls", Url.TrimEnd('/'), "--Datos=datos.json", "--Recibidos=recibidos.jsonl" })
             inicio.ArgumentList.Add(argumento);
