@@ -1,4 +1,4 @@
-// Issue 8: CambiarString codifica la barra invertida y el acento grave, y deja pasar las comillas simples.
+// CambiarString codifica la barra invertida y el acento grave, y deja pasar las comillas simples.
 using AndroidHost;
 using ZenreDor.Models;
 using ZenreDor.Services;

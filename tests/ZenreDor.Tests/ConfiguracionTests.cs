@@ -1,4 +1,4 @@
-// Issue 5: la pantalla de configuración sincroniza las listas del back-office e ingresa guardando la sesión.
+// La pantalla de configuración sincroniza las listas del back-office e ingresa guardando la sesión.
 using AndroidHost;
 using ZenreDor.Models;
 using ZenreDor.Services;

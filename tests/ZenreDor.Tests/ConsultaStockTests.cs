@@ -1,4 +1,4 @@
-// Issue 7: la consulta de stock (ArticleQueryPage con ArticleQueryViewModel) contra el back-office.
+// La consulta de stock (ArticleQueryPage con ArticleQueryViewModel) contra el back-office.
 using AndroidHost;
 using ZenreDor.ViewModels;
 

@@ -1,4 +1,4 @@
-// Issue 6: la pantalla de conteo (NewItemViewModel en NewItemPage) y el listado de lecturas (ListarDatos).
+// La pantalla de conteo (NewItemViewModel en NewItemPage) y el listado de lecturas (ListarDatos).
 using AndroidHost;
 using CommunityToolkit.Mvvm.Messaging;
 using ZenreDor.Messages;

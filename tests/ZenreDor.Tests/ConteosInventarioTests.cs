@@ -1,4 +1,4 @@
-// Issue 9: conteos de inventario (InventoryCountPage, InventoryCountViewModel, InventoryCountItemTemplate).
+// Conteos de inventario (InventoryCountPage, InventoryCountViewModel, InventoryCountItemTemplate).
 using System.Text.RegularExpressions;
 using AndroidHost;
 using ZenreDor.Models;

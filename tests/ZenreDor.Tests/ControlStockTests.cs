@@ -1,4 +1,4 @@
-// Issue 9: el control de stock valida la ubicación, busca el artículo en ella y graba el stock real.
+// El control de stock valida la ubicación, busca el artículo en ella y graba el stock real.
 using AndroidHost;
 using CommunityToolkit.Mvvm.Messaging;
 using ZenreDor.Messages;

@@ -1,4 +1,4 @@
-// Issue 4: la aplicación arranca en el sustituto del dispositivo como lo hace stubs/AndroidHost.
+// La aplicación arranca en el sustituto del dispositivo como lo hace stubs/AndroidHost.
 using AndroidHost;
 using CommunityToolkit.Mvvm.Messaging;
 using ZenreDor.Messages;

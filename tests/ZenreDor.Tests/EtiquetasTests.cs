@@ -1,4 +1,4 @@
-// Issues 9 y 12: la impresión de etiquetas desde su pantalla: diseños, impresoras emparejadas, validación de artículo
+// La impresión de etiquetas desde su pantalla: diseños, impresoras emparejadas, validación de artículo
 // y cantidad, y el texto del back-office llega a la impresora.
 using System.Net;
 using System.Net.Sockets;

@@ -1,4 +1,4 @@
-// Issue 9: importar datos (ImportDataPage, ImportDataViewModel): artículos y barras reemplazan las listas locales.
+// Importar datos (ImportDataPage, ImportDataViewModel): artículos y barras reemplazan las listas locales.
 using AndroidHost;
 using Microsoft.Maui.Networking;
 

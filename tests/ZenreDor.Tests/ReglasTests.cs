@@ -1,4 +1,4 @@
-// Issue 9: las reglas en que se apoyan los trabajos: la base local (DataBaseService) y los cortes de SyncWorkflow.
+// Las reglas en que se apoyan los trabajos: la base local (DataBaseService) y los cortes de SyncWorkflow.
 using AndroidHost;
 using ZenreDor.Models;
 using ZenreDor.Services;

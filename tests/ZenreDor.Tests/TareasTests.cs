@@ -1,4 +1,4 @@
-// Issue 9: listado de tareas y tarea nueva (TaskListPage, NewTaskPage y sus modelos de vista), y el botón de listar
+// Listado de tareas y tarea nueva (TaskListPage, NewTaskPage y sus modelos de vista), y el botón de listar
 // de cada pantalla con la otra abierta.
 using AndroidHost;
 using ZenreDor.Models;
