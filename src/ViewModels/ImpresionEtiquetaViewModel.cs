@@ -27,31 +27,31 @@ namespace ZenreDor.ViewModels
 
         private IEnumerable<Disenio> disenio;
 
-        public string selitemdis;
-        public string selitembtnom;
-        public BluetoothDeviceInfo selitembt;
+        private string listaDisSelectItem;
+        private string listaBTNomSelectItem;
+        private BluetoothDeviceInfo listaBTSelectItem;
 
         private string idArt;
         private string dArt;
         private string lect;
 
-        public ObservableCollection<string> dis { get; private set; }
+        private ObservableCollection<string> listaDis;
         public ObservableCollection<string> ListaDis 
             {
-                get { return dis; }
+                get { return listaDis; }
                 set 
                 { 
-                    dis = value; 
+                    listaDis = value; 
                     OnPropertyChanged(nameof(ListaDis)); 
                 }
             }
 
         public string ListaDisSelectItem
         {
-            get { return selitemdis; }
+            get { return listaDisSelectItem; }
             set
             {
-                selitemdis = value;
+                listaDisSelectItem = value;
                 OnPropertyChanged(nameof(ListaDisSelectItem));
             }
         }
@@ -60,44 +60,44 @@ namespace ZenreDor.ViewModels
         /// Holds "n - DeviceName" strings whose position matches ListaBT, so the leading number
         /// minus one is the index into ListaBT.
         /// </summary>
-        public ObservableCollection<string> btnom { get; private set; }
+        private ObservableCollection<string> listaBTNom;
         public ObservableCollection<string> ListaBTNom
             {
-                get { return btnom; }
+                get { return listaBTNom; }
                 set
                 {
-                    btnom = value;
+                    listaBTNom = value;
                     OnPropertyChanged(nameof(ListaBTNom));
                 }
             }
 
         public string ListaBTNomSelectItem 
         {
-            get { return selitembtnom; }
+            get { return listaBTNomSelectItem; }
             set
             {
-                selitembtnom = value;
+                listaBTNomSelectItem = value;
                 OnPropertyChanged(nameof(ListaBTNomSelectItem));
             }
         }
 
-        public ObservableCollection<BluetoothDeviceInfo> bt { get; private set; }
+        private ObservableCollection<BluetoothDeviceInfo> listaBT;
         public ObservableCollection<BluetoothDeviceInfo> ListaBT
             {
-                get { return bt; }
+                get { return listaBT; }
                 set
                 {
-                    bt = value;
+                    listaBT = value;
                     OnPropertyChanged(nameof(ListaBT));
                 }
             }
 
         public BluetoothDeviceInfo ListaBTSelectItem
         {
-            get { return selitembt; }
+            get { return listaBTSelectItem; }
             set
             {
-                selitembt = value;
+                listaBTSelectItem = value;
                 OnPropertyChanged(nameof(ListaBTSelectItem));
             }
         }
@@ -253,7 +253,7 @@ namespace ZenreDor.ViewModels
                     {
                         if (encontro)
                         {
-                            ListaDisSelectItem = DisAnt.ToString();
+                            ListaDisSelectItem = DisAnt;
                         }
                         else
                         {
@@ -268,7 +268,7 @@ namespace ZenreDor.ViewModels
             }
             catch (Exception ex)
             {
-                base.IsBusy = false;
+                IsBusy = false;
                 await BaseToast.ShowAlert("Error al Cargar Diseños " + ex.Message);
             }
         }
@@ -281,9 +281,9 @@ namespace ZenreDor.ViewModels
             {
                 try
                 {
-                    base.IsBusy = true;
+                    IsBusy = true;
                     List<BluetoothDeviceInfo> btList = await ImpresionBluetooth.ConsultaPermisosBluetooth(dispositivoBluetooth);
-                    base.IsBusy = false;
+                    IsBusy = false;
                     if (btList != null)
                     {
                         if (ListaBT == null)
@@ -332,7 +332,7 @@ namespace ZenreDor.ViewModels
                 }
                 catch (Exception ex)
                 {
-                    base.IsBusy = false;
+                    IsBusy = false;
                     await BaseToast.ShowAlert("Error al Cargar Datos " + ex.Message);
                 }
             }
@@ -359,14 +359,14 @@ namespace ZenreDor.ViewModels
                     }
                     else
                     {
-                        base.IsBusy = true;
+                        IsBusy = true;
                         // The design id is the text before the first '-' in the selected entry.
                         // int.Parse accepts the trailing space, so "12 - Caja" gives 12.
-                        var stack = await ApiService.CargarEtiqueta(int.Parse(ListaDisSelectItem.Split("-")[0]), IdArticulo, int.Parse(Cantidad), 6);
-                        base.IsBusy = false;
-                        if (stack != null)
+                        var etiqueta = await ApiService.CargarEtiqueta(int.Parse(ListaDisSelectItem.Split("-")[0]), IdArticulo, int.Parse(Cantidad), 6);
+                        IsBusy = false;
+                        if (etiqueta != null)
                         {
-                            await RealizaImpresionDesdePagina(stack.ToString());
+                            await RealizaImpresionDesdePagina(etiqueta);
                         }
                     }
                 }
@@ -422,14 +422,14 @@ namespace ZenreDor.ViewModels
                                 // A new client is created for each print and is also kept in the
                                 // field used by the next printer list refresh.
                                 dispositivoBluetooth = new BluetoothClient();
-                                base.IsBusy = true;
+                                IsBusy = true;
                                 if (await ImpresionBluetooth.RealizaImpresion(dispositivoBluetooth, MacAdd, ticketDatos))
                                     {
-                                        base.IsBusy = false;
+                                        IsBusy = false;
                                     }
                                     else
                                     {
-                                        base.IsBusy = false;
+                                        IsBusy = false;
                                         await BaseToast.ShowAlert("Error al establecer la conexión con el Dispositivo");
                                     }
                                 }
@@ -438,7 +438,7 @@ namespace ZenreDor.ViewModels
                     }
                     catch (Exception ex)
                     {
-                        base.IsBusy = false;
+                        IsBusy = false;
                         await BaseToast.ShowAlert("Error al Realizar Impresion " + ex.Message);
                     }
             }

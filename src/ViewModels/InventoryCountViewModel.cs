@@ -73,17 +73,17 @@ namespace ZenreDor.ViewModels
                 {
                     try
                     {
-                        base.IsBusy = true;
+                        IsBusy = true;
                         var result = await SyncWorkflow.SyncInventoryCountAndTask(dbService, m.Value.IdTarea, true, m.Value.IdConteoVs);
                         if (result)
                         {
                             await LoadInitialDataCommand.ExecuteAsync("");
                         }
-                        base.IsBusy = false;
+                        IsBusy = false;
                     }
                     catch (Exception ex)
                     {
-                        base.IsBusy = false;
+                        IsBusy = false;
                         await BaseToast.ShowAlert("Error al Sincronizar la informacion - " + ex.Message);
                     }
                 }
@@ -112,7 +112,7 @@ namespace ZenreDor.ViewModels
             try
             {
 
-                base.IsBusy = true;
+                IsBusy = true;
 
                 // -1 is used when the company or warehouse was never stored, and it is passed to
                 // the API unchanged.
@@ -127,7 +127,7 @@ namespace ZenreDor.ViewModels
 
                 if (results == null)
                 {
-                    base.IsBusy = false;
+                    IsBusy = false;
                     return;
                 }
 
@@ -137,11 +137,11 @@ namespace ZenreDor.ViewModels
 
                 await LoadInitialDataCommand.ExecuteAsync("");
 
-                base.IsBusy = false;
+                IsBusy = false;
             }
             catch (Exception ex)
             {
-                base.IsBusy = false;
+                IsBusy = false;
                 await BaseToast.ShowAlert("Error al Sincronizar la informacion - " + ex.Message);
             }
         }
