@@ -14,72 +14,72 @@ namespace ZenreDor.ViewModels
     /// </summary>
     public class ListarDatosModelo : BaseViewModel
     {
-        private bool c2;
-        private bool c3;
-        private bool c4;
-        private bool c5;
-        private bool c6;
-        private bool c7;
+        private bool verCampo2;
+        private bool verCampo3;
+        private bool verCampo4;
+        private bool verCampo5;
+        private bool verCampo6;
+        private bool verCampo7;
 
         private readonly IDataBaseService dbService;
 
-        public ObservableCollection<ListaGenerica> Datos { get; private set; }
+        private ObservableCollection<ListaGenerica> listaDatos;
         public ObservableCollection<ListaGenerica> ListaDatos
             {
-                get { return Datos; }
-                set { Datos = value; OnPropertyChanged(nameof(ListaDatos)); }
+                get { return listaDatos; }
+                set { listaDatos = value; OnPropertyChanged(nameof(ListaDatos)); }
             }
 
         public List<RespGenerica> TitListado { get; set; }
 
-        private string titl;
-        private bool proc;
-        private bool verd;
+        private string titLista;
+        private bool enProceso;
+        private bool verListaListado;
 
         public bool VerCampo2
         {
-            get { return c2; }
-            set { SetProperty(ref c2, value); }
+            get { return verCampo2; }
+            set { SetProperty(ref verCampo2, value); }
         }
         public bool VerCampo3
         {
-            get { return c3; }
-            set { SetProperty(ref c3, value); }
+            get { return verCampo3; }
+            set { SetProperty(ref verCampo3, value); }
         }
         public bool VerCampo4
         {
-            get { return c4; }
-            set { SetProperty(ref c4, value); }
+            get { return verCampo4; }
+            set { SetProperty(ref verCampo4, value); }
         }
         public bool VerCampo5
         {
-            get { return c5; }
-            set { SetProperty(ref c5, value); }
+            get { return verCampo5; }
+            set { SetProperty(ref verCampo5, value); }
         }
         public bool VerCampo6
         {
-            get { return c6; }
-            set { SetProperty(ref c6, value); }
+            get { return verCampo6; }
+            set { SetProperty(ref verCampo6, value); }
         }
         public bool VerCampo7
         {
-            get { return c7; }
-            set { SetProperty(ref c7, value); }
+            get { return verCampo7; }
+            set { SetProperty(ref verCampo7, value); }
         }
         public string TitLista
         {
-            get { return titl; }
-            set { SetProperty(ref titl, value); }
+            get { return titLista; }
+            set { SetProperty(ref titLista, value); }
         }
         public bool EnProceso
         {
-            get { return proc; }
-            set { SetProperty(ref proc, value); }
+            get { return enProceso; }
+            set { SetProperty(ref enProceso, value); }
         }
         public bool VerListaListado
         {
-            get { return verd; }
-            set { SetProperty(ref verd, value); }
+            get { return verListaListado; }
+            set { SetProperty(ref verListaListado, value); }
         }
 
         public IAsyncRelayCommand CargoAlInicioCommand => new AsyncRelayCommand(CargoAlInicio);
@@ -99,7 +99,7 @@ namespace ZenreDor.ViewModels
         private async Task Iniciar()
         {
             // -1 is used when no task id was stored, and it is passed to the queries unchanged.
-            int IdTarea = Preferences.Get("TaskId", -1);
+            int idTarea = Preferences.Get("TaskId", -1);
 
             if (ListaDatos == null)
             {
@@ -112,14 +112,14 @@ namespace ZenreDor.ViewModels
 
             EnProceso = true;
 
-            var results = await dbService.GetSerialTaskListByTaskId(IdTarea);
+            var series = await dbService.GetSerialTaskListByTaskId(idTarea);
 
             EnProceso = false;
 
-            if (results != null && results.Any())
+            if (series != null && series.Any())
             {
                 TitLista = "Series Leidas";
-                var campo = new ListaGenerica()
+                var encabezado = new ListaGenerica()
                 {
                     Campo1 = "Articulo",
                     Campo2 = "Nro. Serie",
@@ -127,21 +127,21 @@ namespace ZenreDor.ViewModels
 
                 // Each block starts with a header row at index 0, followed by its data rows from
                 // index 1 in the order they were returned.
-                ListaDatos.Insert(0, campo);
+                ListaDatos.Insert(0, encabezado);
 
                 EnProceso = true;
 
                 int x = 1;
 
-                foreach (var item in results)
+                foreach (var item in series)
                 {
-                    var campo1 = new ListaGenerica()
+                    var fila = new ListaGenerica()
                     {
                         Campo1 = item.IdArticulo,
                         Campo2 = item.Serie,
                     };
 
-                    ListaDatos.Insert(x, campo1);
+                    ListaDatos.Insert(x, fila);
 
                     x++;
                 }
@@ -151,11 +151,11 @@ namespace ZenreDor.ViewModels
 
             EnProceso = true;
 
-            var results1 = await dbService.GetReadTaskListByTaskId(IdTarea);
+            var lecturas = await dbService.GetReadTaskListByTaskId(idTarea);
 
             EnProceso = false;
 
-            if (results1 != null && results1.Any())
+            if (lecturas != null && lecturas.Any())
             {
                 // The list is non-empty here only if serials were added above, which is why the
                 // title then mentions both.
@@ -168,7 +168,7 @@ namespace ZenreDor.ViewModels
                     TitLista = "Articulos Leidos";
                 }
 
-                var campo = new ListaGenerica()
+                var encabezado = new ListaGenerica()
                 {
                     Campo1 = "Articulo",
                     Campo2 = "Lectura"
@@ -177,21 +177,21 @@ namespace ZenreDor.ViewModels
                 // The reads block is inserted at the top, so it appears above any serials block.
                 // For example, 2 reads and 3 serials give a read header, 2 reads, a serial header,
                 // then 3 serials.
-                ListaDatos.Insert(0,campo);
+                ListaDatos.Insert(0,encabezado);
 
                 EnProceso = true;
 
                 int x = 1;
 
-                foreach (var item in results1)
+                foreach (var item in lecturas)
                 {
-                    var campo1 = new ListaGenerica()
+                    var fila = new ListaGenerica()
                     {
                         Campo1 = item.IdArticulo,
                         Campo2 = item.Lectura.ToString()
                     };
 
-                    ListaDatos.Insert(x,campo1);
+                    ListaDatos.Insert(x,fila);
 
                     x++;
                 }
