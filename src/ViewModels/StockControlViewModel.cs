@@ -93,9 +93,9 @@ namespace ZenreDor.ViewModels
 
                 // A location counts as valid only when the server returns at least one Ubicacion.
                 // A null or empty result clears the entry.
-                IEnumerable<Ubicacion> location = await ApiService.ValidateLocation(wareHouse, Location);
+                IEnumerable<Ubicacion> ubicaciones = await ApiService.ValidateLocation(wareHouse, Location);
 
-                if (location == null || !location.Any())
+                if (ubicaciones == null || !ubicaciones.Any())
                 {
                     IsValidLocation = false;
                     IsBusy = false;
@@ -253,7 +253,7 @@ namespace ZenreDor.ViewModels
 
                     // The saved article id is kept in a local and passed explicitly to the refresh
                     // below, because ItemId is cleared right after.
-                    string itemId = ItemId;
+                    string savedItemId = ItemId;
 
                     // IdArt is parsed from ItemId, so a non-numeric id throws before any request
                     // is sent.
@@ -270,7 +270,7 @@ namespace ZenreDor.ViewModels
                     if (result != null && result == "0")
                     {
                         Stock = string.Empty;
-                        await FindItemCommand.ExecuteAsync(itemId);
+                        await FindItemCommand.ExecuteAsync(savedItemId);
                         ItemId = string.Empty;
                         WeakReferenceMessenger.Default.Send(new StockControlMessage("Stock valido"));
                     }

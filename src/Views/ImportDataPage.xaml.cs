@@ -23,8 +23,8 @@ public partial class ImportDataPage : ContentPage
         // Missing preferences fall back to empty strings, so the label can read just " - " until a
         // company and warehouse are stored.
         string companyName = Preferences.Get("CompanyName", string.Empty);
-        string ubication = Preferences.Get("WarehouseName", string.Empty);
-        CompanyInfoLabel.Text = companyName + " - " + ubication;
+        string warehouseName = Preferences.Get("WarehouseName", string.Empty);
+        CompanyInfoLabel.Text = companyName + " - " + warehouseName;
 
         // Both commands start without being awaited; the counts fill in once they finish.
         viewModel.GetItemCountCommand.ExecuteAsync("");
