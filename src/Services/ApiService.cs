@@ -251,7 +251,7 @@ public static class ApiService
                 // with the second slot always 0 and the warehouse last, for example
                 // "1;0;5;ABC;fields;part;True;3". Only the item code is escaped, so a ';' in it
                 // would shift every later field.
-                string concat = $"{idCompany};{0};{idStore};{idItemChange};{fields};{byPart};{StkLocal};{idWarehouse}";
+                string concat = $"{idCompany};0;{idStore};{idItemChange};{fields};{byPart};{StkLocal};{idWarehouse}";
                 return JsonConvert.DeserializeObject<IEnumerable<QueryStockModel>>(await client.GetStringAsync("Api/Stock/ConsStock2?Params=" + concat));
             }
             else
@@ -314,7 +314,7 @@ public static class ApiService
     {
         try
         {
-            var serialize = new StringContent((JsonConvert.SerializeObject(items)), Encoding.UTF8, "application/json");
+            var serialize = new StringContent(JsonConvert.SerializeObject(items), Encoding.UTF8, "application/json");
             var response = await client.PostAsync("api/Tarea/GrabarTareaLec", serialize);
             if (response.IsSuccessStatusCode)
             {

@@ -672,9 +672,9 @@ public class DataBaseService : IDataBaseService
         if (tareaDB != null && tareaDB.Any())
         {
             // Extraer los campos necesarios para guardar los datos en la tabla de respaldo.
-            var lectCSharp = new List<TareaRespaldo>();
+            var respaldo = new List<TareaRespaldo>();
 
-            foreach (var tareaCS in tareaDB)
+            foreach (var tarea in tareaDB)
             {
                 // One line per task in the form
                 // T;IdTarea;TareaTipo;IdConteoVs;IdTipo;IdEmpresa;IdDeposito, for example
@@ -683,19 +683,19 @@ public class DataBaseService : IDataBaseService
                 TareaRespaldo tr = new()
                 {
                     Dato =
-                            "T;" + tareaCS.IdTarea
-                          + ";" + tareaCS.TareaTipo
-                          + ";" + tareaCS.IdConteoVs
-                          + ";" + tareaCS.IdTipo
-                          + ";" + tareaCS.IdEmpresa
-                          + ";" + tareaCS.IdDeposito
+                            "T;" + tarea.IdTarea
+                          + ";" + tarea.TareaTipo
+                          + ";" + tarea.IdConteoVs
+                          + ";" + tarea.IdTipo
+                          + ";" + tarea.IdEmpresa
+                          + ";" + tarea.IdDeposito
                 };
 
-                lectCSharp.Add(tr);
+                respaldo.Add(tr);
             }
 
             // Llamar al Api para guardar los datos.
-            var error = await ApiService.GrabarTareaRespaldo(lectCSharp);
+            var error = await ApiService.GrabarTareaRespaldo(respaldo);
             // Either null or "0" is taken as success. Any other text is shown to the user along
             // with the message.
             if (error != null && error != "0")
@@ -709,7 +709,7 @@ public class DataBaseService : IDataBaseService
         if (lecturasDB != null && lecturasDB.Any())
         {
             // Extraer los campos necesarios para guardar los datos en la tabla de respaldo.
-            var lectCSharp = new List<TareaRespaldo>();
+            var respaldo = new List<TareaRespaldo>();
 
             foreach (var lectura in lecturasDB)
             {
@@ -723,11 +723,11 @@ public class DataBaseService : IDataBaseService
                           + ";" + lectura.Lectura
                 };
 
-                lectCSharp.Add(tr);
+                respaldo.Add(tr);
             }
 
             // Llamar al Api para guardar los datos.
-            var error = await ApiService.GrabarTareaRespaldo(lectCSharp);
+            var error = await ApiService.GrabarTareaRespaldo(respaldo);
             if (error != null && error != "0")
             {
                 await BaseToast.ShowAlert("Error al Respaldar " + error);
@@ -739,12 +739,12 @@ public class DataBaseService : IDataBaseService
         if (seriesDB != null && seriesDB.Any())
         {
             // Extraer los campos necesarios para guardar los datos en la tabla de respaldo.
-            var lectCSharp = new List<TareaRespaldo>();
+            var respaldo = new List<TareaRespaldo>();
 
             foreach (var serie in seriesDB)
             {
                 // One line per serial in the form S;IdTarea;IdArticulo;Serie.
-                TareaRespaldo lect = new()
+                TareaRespaldo tr = new()
                 {
                     Dato =
                             "S;" + serie.IdTarea
@@ -752,11 +752,11 @@ public class DataBaseService : IDataBaseService
                           + ";" + serie.Serie
                 };
 
-                lectCSharp.Add(lect);
+                respaldo.Add(tr);
             }
 
             // Llamar al Api para guardar los datos.
-            var error = await ApiService.GrabarTareaRespaldo(lectCSharp);
+            var error = await ApiService.GrabarTareaRespaldo(respaldo);
             if (error != null && error != "0")
             {
                 await BaseToast.ShowAlert("Error al Respaldar " + error);
@@ -768,7 +768,7 @@ public class DataBaseService : IDataBaseService
         if (conteosDB != null && conteosDB.Any())
         {
             // Extraer los campos necesarios para guardar los datos en la tabla de respaldo.
-            var lectCSharp = new List<TareaRespaldo>();
+            var respaldo = new List<TareaRespaldo>();
 
             foreach (var conteo in conteosDB)
             {
@@ -782,11 +782,11 @@ public class DataBaseService : IDataBaseService
                           + ";" + conteo.Descripcion
                 };
 
-                lectCSharp.Add(tr);
+                respaldo.Add(tr);
             }
 
             // Llamar al Api para guardar los datos.
-            var error = await ApiService.GrabarTareaRespaldo(lectCSharp);
+            var error = await ApiService.GrabarTareaRespaldo(respaldo);
             if (error != null && error != "0")
             {
                 await BaseToast.ShowAlert("Error al Respaldar " + error);

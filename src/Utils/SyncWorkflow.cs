@@ -100,11 +100,10 @@ namespace ZenreDor.Utils
                 return false;
             }
 
-            IEnumerable<NumeratorModel>? lotId;
             // One "CTL" numerator is fetched per sync for the stored company, which defaults to
             // -1. An Id of -1 means failure, and its Desc is shown.
-            lotId = await ApiService.GetNumerator(Preferences.Get("IdCompany", -1), "CTL");
-            if (lotId == null || !lotId.Any() || (lotId.FirstOrDefault()!).Id == -1)
+            IEnumerable<NumeratorModel>? lotId = await ApiService.GetNumerator(Preferences.Get("IdCompany", -1), "CTL");
+            if (lotId == null || !lotId.Any() || lotId.FirstOrDefault()!.Id == -1)
             {
                 await BaseToast.ShowAlert("Error al obtener numerador: " + lotId?.FirstOrDefault()?.Desc + " ");
                 return false;
@@ -119,7 +118,7 @@ namespace ZenreDor.Utils
                     // 90, 57.
                     if (rt.Lote == 0)
                     {
-                        rt.Lote = (lotId.FirstOrDefault()!).Id;
+                        rt.Lote = lotId.FirstOrDefault()!.Id;
                     }
                 }
                 // The assigned batches are saved locally before the upload, so a failed upload
@@ -139,7 +138,7 @@ namespace ZenreDor.Utils
                 {
                     if (rt.Lote == 0)
                     {
-                        rt.Lote = (lotId.FirstOrDefault()!).Id;
+                        rt.Lote = lotId.FirstOrDefault()!.Id;
                     }
                 }
                 
