@@ -56,8 +56,8 @@ public class ImportDataViewModel : BaseViewModel
                     // failed first request keeps the earlier list.
                     await dbService.ClearItemListDB();
 
-                    ItemMessage = $"Articulos Descargados: 0";
-                    BarCodeMessage = $"Codigos de Barra Descargados: 0";
+                    ItemMessage = "Articulos Descargados: 0";
+                    BarCodeMessage = "Codigos de Barra Descargados: 0";
                 }
                 await dbService.Insert(items.ToList());
                 if (items.Count() == 10000)
