@@ -350,8 +350,7 @@ namespace ZenreDor.ViewModels
                 Preferences.Set("DisenioEtiqueta", ListaDisSelectItem);
                 if (ListaBTSelectItem != null)
                 {
-                    // An empty quantity or text that is not a number is rejected like zero, so
-                    // the int.Parse below only sees a valid quantity.
+                    // An empty quantity or text that is not a number is rejected like zero.
                     if (IdArticulo == null || IdArticulo == "" || Cantidad == null || Cantidad == ""
                             || !int.TryParse(Cantidad, out int cantidad) || cantidad <= 0)
                     {
@@ -362,7 +361,7 @@ namespace ZenreDor.ViewModels
                         IsBusy = true;
                         // The design id is the text before the first '-' in the selected entry.
                         // int.Parse accepts the trailing space, so "12 - Caja" gives 12.
-                        var etiqueta = await ApiService.CargarEtiqueta(int.Parse(ListaDisSelectItem.Split("-")[0]), IdArticulo, int.Parse(Cantidad), 6);
+                        var etiqueta = await ApiService.CargarEtiqueta(int.Parse(ListaDisSelectItem.Split("-")[0]), IdArticulo, cantidad, 6);
                         IsBusy = false;
                         if (etiqueta != null)
                         {
